@@ -1,0 +1,50 @@
+using UnityEngine;
+
+public class CameraManager: MonoBehaviour {
+	/// <summary>
+	/// follow is set to 2, the same value as aim, and endShot continues from there, so endShot is
+	/// 3. A state of 2 reads back as whichever of aim and follow the cast resolves to.
+	/// </summary>
+	public enum CamStates {idle, wait, aim, follow = 2, endShot, happy, slideshow, boss};
+	protected FiniteStateMachine camFsm  = null;
+	public CamStates CamState{
+		// Reads the state from the FiniteStateMachine on the same GameObject, so that component
+		// must exist before this is read.
+		get{ return (CamStates)camFsm.State;}
+	}
+	public static CameraManager Instance = null;
+
+	void Awake() {
+		Instance= this;
+		camFsm = gameObject.GetComponent<FiniteStateMachine>() ;
+	}
+
+	void OnStartSlideShow() {
+		Debug.Log("ON START SLIDE SHOW" + camFsm);
+		camFsm.State = (int)CamStates.slideshow;
+	}
+
+	void Freeze() {
+		camFsm.State = (int)CamStates.slideshow;
+	}
+
+	void OnFinished() {
+		camFsm.State = (int)CamStates.happy;
+	}
+
+	void OnTimeout() {
+		camFsm.State = (int)CamStates.happy;
+	}
+	void OnSpawnBoss() {
+		camFsm.State = (int)CamStates.boss;
+	}
+
+	void OnStartCamera() {
+		// Setting the state only when it differs avoids setting the start state again when it is
+		// already current.
+		if (camFsm.State != camFsm.startState){
+			camFsm.State = camFsm.startState;
+		}
+	}
+	void OnLevelStarted(){}
+}
