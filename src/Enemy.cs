@@ -930,7 +930,7 @@ public class Enemy : FiniteStateMachine
 		
 		// Set only if no countdown is running. In slideshow camera the 6 s escalation gets 2 extra
 		// seconds.
-		if(m_fSuspiciousTimePassed < 0) m_fSuspiciousTimePassed = TimeManager.Instance.MasterSource.TotalTime + (gameManager.gameCameraController.State == (int)GameCameraController.CameraStates.SLIDESHOW ? 2.0f : 0.0f);
+		if(m_fSuspiciousTimePassed < 0) m_fSuspiciousTimePassed = TimeManager.Instance.MasterSource.TotalTime + (gameManager.gameCameraController.State == (int)GameCameraController.States.SlideShow ? 2.0f : 0.0f);
     }
     void OnSuspiciousExec(FiniteStateMachine.FSMObject pSelf, float fTime)
     {	
@@ -1017,10 +1017,10 @@ public class Enemy : FiniteStateMachine
     {
 		PlayerData.TotalEnemiesKilled++;
 		// The weapon unlocks at 35 total kills and is saved on every death.
-		if(!PlayerData.IsWeaponUnlocked((int)GameManager.Weapons.MP5K) &&
+		if(!PlayerData.IsWeaponUnlocked(2) &&
 		   PlayerData.TotalEnemiesKilled >= 35)
 		{
-			PlayerData.weaponsUnlocked[(int)GameManager.Weapons.MP5K] = 1;
+			PlayerData.weaponsUnlocked[2] = 1;
 		}
 		
 		PlayerData.Save();

@@ -249,7 +249,7 @@ public class Player : MonoBehaviour
 				m_fShootSpeed = -1.0f;
 
 				// Decrements first, so an empty magazine goes to -1 and is reset to 0. The reload
-				// is skipped unless the camera is in STANDARD state.
+				// is skipped unless the camera is in the Aim state.
 				if ((--Bullets) < 0) 
 				{
 					Bullets = 0;
@@ -525,7 +525,7 @@ public class Player : MonoBehaviour
 	public void Reload(bool forced)
 	{
 		// Only forced reloads bypass the camera-state check.
-		if (m_pCameraController.State != PlayerCameraController.CameraState.STANDARD && !forced)
+		if (m_pCameraController.State != (int)PlayerCameraController.States.Aim && !forced)
 		{
 			return;
 		}
@@ -544,12 +544,12 @@ public class Player : MonoBehaviour
 			GameManager.Instance.gameHUD.ReloadText.gameObject.SetActive(true);
 			GameManager.Instance.gameHUD.ReloadKeyIcon.SetActive(false);
 			gameManager.Localization.TranslateText(GameManager.Instance.gameHUD.ReloadText, "{reloading}");
-			m_pCameraController.State = PlayerCameraController.CameraState.RELOADING;
+			m_pCameraController.State = (int)PlayerCameraController.States.AimToReload;
 		}
 		else
 		{
 			// A full magazine still stamps the timer, so Update later calls ReloadBullets anyway.
-			m_pCameraController.State = PlayerCameraController.CameraState.NOT_RELOADING;
+			m_pCameraController.State = (int)PlayerCameraController.States.Aim;
 		}
 
 		m_fReloadTimer = TimeManager.Instance.MasterSource.TotalTime;

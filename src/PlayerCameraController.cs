@@ -1,6 +1,5 @@
 using UnityEngine;
 using DALTETEC.Math;
-using Specification;
 
 
 /// <summary>

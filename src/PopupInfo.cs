@@ -23,6 +23,6 @@ public class PopupInfo : MonoBehaviour {
 		
 		GameAudioManager.Instance.PlaySound("click");
 		// Closes the topmost popup.
-		Manager<UIManager>.Get().PopPopup();
+		GameManager.Instance.uiManager.PopPopup();
   	}
 }

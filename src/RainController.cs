@@ -7,7 +7,7 @@ public class RainController : MonoBehaviour
 {
 	public bool isActive;
 	protected GameManager gameManager;
-	protected SoundsManager soundsManager;
+	protected GameAudioManager soundsManager;
 
 	GameObject mainCamera;
 	GameObject scopeCamera;

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using SBS.Core;
+using DALTETEC.Core;
 
 /// <summary>
 /// Scores the finished mission, awards stars and unlocks, saves progress and handles leaving the

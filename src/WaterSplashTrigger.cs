@@ -27,6 +27,7 @@ public class WaterSplashTrigger : MonoBehaviour
 
 				//call the pawn / enemy script to check if it's a drowning
 				bodyPartData.EnemyGo.SendMessage("OnWaterSplash", TimeManager.Instance.MasterSource.TotalTime, SendMessageOptions.DontRequireReceiver);
+				if(bodyPartData.EnemyGo.GetComponent<Enemy>().IsDead) bodyPartData.EnemyGo.SendMessage("OnWaterHit", SendMessageOptions.DontRequireReceiver);
 			}
 		}
 		else if(kCollider.gameObject.CompareTag("BULLET"))
