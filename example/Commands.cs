@@ -136,23 +136,10 @@ public static class Commands
 			if(Array.Exists(aPopups, p => p.gameObject != pRoot && pText.transform.IsChildOf(p.transform)))
 				continue;
 			Color kColor = pText.AppliedColor;
-			string strNote = kColor == Color.white ? "" : " (" + ColorName(kColor) + ")";
-			Console.WriteLine("  " + pText.name + ": " + pText.text.Replace("\n", " / ") + strNote);
+			string strNote = kColor == Color.white ? "" : " (" + (kColor == Color.red ? "red" : kColor.ToString()) + ")";
+			// A button's label is shown under the button's name.
+			string strName = pText.name == "tfLabel" ? pText.transform.parent.name : pText.name;
+			Console.WriteLine("  " + strName + ": " + pText.text.Replace("\n", " / ") + strNote);
 		}
-	}
-
-	static string ColorName(Color kColor)
-	{
-		if(kColor == Color.red)
-			return "red";
-		if(kColor == Color.green)
-			return "green";
-		if(kColor == Color.yellow)
-			return "yellow";
-		if(kColor == Color.gray)
-			return "gray";
-		if(kColor == Color.black)
-			return "black";
-		return kColor.ToString();
 	}
 }

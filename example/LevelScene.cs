@@ -9,7 +9,7 @@ using UnityEngine;
 public static class LevelScene
 {
 	static readonly Vector3 PLAYER_POS = new Vector3(0.0f, 12.0f, 0.0f);
-	static readonly Vector3 FRONT_GUARD_HEAD = new Vector3(0.0f, 1.7f, 30.0f);
+	static readonly Vector3 FRONT_GUARD_HEAD = new Vector3(0.0f, 1.7f, 20.0f);
 	const float WATER_TOP = -0.3f;
 
 	public static void Build()
@@ -201,9 +201,9 @@ public static class LevelScene
 	/// </summary>
 	static void BuildStaticGuards(Transform pLevel, LevelAssets pAssets)
 	{
-		PlaceGuard(pAssets.SimpleEnemyPrefab, "Guard_Front", pLevel, new Vector3(0.0f, 0.0f, 30.0f), 180.0f);
-		PlaceGuard(pAssets.SimpleEnemyPrefab, "Guard_Open", pLevel, new Vector3(6.0f, 0.0f, 30.0f), -90.0f);
-		PlaceGuard(pAssets.SimpleEnemyPrefab, "Guard_Walled", pLevel, new Vector3(-6.0f, 0.0f, 30.0f), 90.0f);
+		PlaceGuard(pAssets.SimpleEnemyPrefab, "Guard_Front", pLevel, new Vector3(0.0f, 0.0f, 20.0f), 180.0f);
+		PlaceGuard(pAssets.SimpleEnemyPrefab, "Guard_Open", pLevel, new Vector3(6.0f, 0.0f, 20.0f), -90.0f);
+		PlaceGuard(pAssets.SimpleEnemyPrefab, "Guard_Walled", pLevel, new Vector3(-6.0f, 0.0f, 20.0f), 90.0f);
 
 		GameObject pVehicle = Obj("BossVehicle", pLevel, new Vector3(0.0f, 0.0f, 44.0f));
 		pVehicle.tag = ProjectSettings.TAG_BOSS_VEHICLE;
@@ -232,7 +232,7 @@ public static class LevelScene
 		// The yard's ground ends at z = 51, where the water begins.
 		Block("Ground", pLevel, "Untagged", new Vector3(0.0f, -0.5f, 30.5f), new Vector3(60.0f, 1.0f, 41.0f));
 		// Between Guard_Front and Guard_Walled: it stops alerts spreading from one to the other.
-		Block("Wall", pLevel, ProjectSettings.TAG_WALL, new Vector3(-3.0f, 1.5f, 30.0f), new Vector3(0.4f, 3.0f, 6.0f));
+		Block("Wall", pLevel, ProjectSettings.TAG_WALL, new Vector3(-3.0f, 1.5f, 20.0f), new Vector3(0.4f, 3.0f, 6.0f));
 		Block("Crate_0", pLevel, ProjectSettings.TAG_WALL, new Vector3(-20.0f, 1.5f, 49.0f), new Vector3(3.0f, 3.0f, 0.6f));
 		Block("Crate_1", pLevel, ProjectSettings.TAG_WALL, new Vector3(20.0f, 1.5f, 49.0f), new Vector3(3.0f, 3.0f, 0.6f));
 

@@ -1,7 +1,8 @@
 // Stand-in for Unity 4's physics (Collider kinds, Rigidbody, Physics.RaycastAll, RaycastHit,
 // LayerMask): exact ray tests against spheres, oriented boxes and capsules; at fixed steps gravity
-// and velocity move non-kinematic bodies and OnTriggerEnter fires when bounds first overlap a
-// trigger's. No collision response.
+// and velocity move non-kinematic bodies (resting on the first solid static collider they fall
+// onto, the only contact) and OnTriggerEnter fires when bounds first overlap a
+// trigger's. No other collision response.
 using System;
 using System.Collections.Generic;
 
@@ -293,7 +294,21 @@ namespace UnityEngine
 			m_Force = Vector3.zero;
 			if (useGravity)
 				velocity += Physics.gravity * dt;
-			transform.position += velocity * dt;
+			Vector3 step = velocity * dt;
+			// The one contact kept: a falling body comes to rest on the first solid static collider below.
+			if (step.y < 0f)
+			{
+				foreach (RaycastHit hit in Physics.RaycastAll(transform.position, step, step.magnitude, Physics.DefaultRaycastLayers))
+				{
+					if (!hit.collider.isTrigger && hit.collider.GetComponent<Rigidbody>() == null)
+					{
+						transform.position = hit.point;
+						velocity = Vector3.zero;
+						return;
+					}
+				}
+			}
+			transform.position += step;
 		}
 
 		internal override void CopyFrom(Component src, Dictionary<Object, Object> map)
