@@ -10,6 +10,7 @@ public class Bullet : MonoBehaviour
 
 	const float MAX_FLIGHT_TIME = 3.0f;
 	const float EXPLOSION_RADIUS = 8.0f;
+	const float EXPLOSION_HEARING_RADIUS = 20.0f;
 
 	public Vector3 StartPos;
 	public Vector3 StartVel;
@@ -129,7 +130,7 @@ public class Bullet : MonoBehaviour
 	/// </summary>
 	void Explode(Vector3 kPos)
 	{
-		AlertManager.Instance.CreateExplosionAlert(kPos, EXPLOSION_RADIUS);
+		AlertManager.Instance.CreateExplosionAlert(kPos, EXPLOSION_HEARING_RADIUS);
 
 		foreach(Enemy pEnemy in GameManager.Instance.Enemies)
 		{

@@ -280,7 +280,6 @@ public class GameManager : MonoBehaviour
 
 		GameAudioManager.Instance.PlayIngameMusic();
 		GameState = GameStates.Playing;
-		uiManager.PushPopup("PopupReminder", false);
 	}
 
 	void Update()
@@ -441,7 +440,10 @@ public class GameManager : MonoBehaviour
 		if (!m_kAlertedEnemies.Contains(pEnemy))
 		{
 			m_kAlertedEnemies.Add(pEnemy);
-			gameHUD.ShowMalusText(localizationsManager.GetString("{discovered}"));
+			if (gameHUD.gameObject.activeSelf)
+			{
+				gameHUD.ShowMalusText(localizationsManager.GetString("{discovered}"));
+			}
 		}
 	}
 
@@ -532,6 +534,8 @@ public class GameManager : MonoBehaviour
 	{
 		GameState = GameStates.Paused;
 		TimeManager.Instance.MasterSource.Pause();
+		// The boss's vehicle runs on the engine's clock: it waits while the game is paused.
+		BossVehicleAnim.enabled = false;
 		BroadcastLevelMessage("OnPause");
 		GameAudioManager.Instance.LowerMusicVolume();
 		uiManager.PushPopup("PopupPause", true);
@@ -541,6 +545,7 @@ public class GameManager : MonoBehaviour
 	{
 		GameState = GameStates.Playing;
 		TimeManager.Instance.MasterSource.Resume();
+		BossVehicleAnim.enabled = true;
 		BroadcastLevelMessage("OnResume");
 		GameAudioManager.Instance.ResetMusicVolume();
 	}

@@ -2,8 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// The player's saved progress, kept in PlayerPrefs with one key per value (arrays one key per
-/// element, e.g. "stageStars_2_1"). Stage 0 and weapon 0 are always open. lastStageUnlocked is
-/// only the stage the last reward unlocked (-1: none) and is not saved.
+/// element, e.g. "stageStars_2_1"). Stage 0 and weapon 0 are always open (and never "new").
+/// lastStageUnlocked is only the stage the last reward unlocked (-1: none) and is not saved.
 /// </summary>
 public static class PlayerData
 {
@@ -45,6 +45,7 @@ public static class PlayerData
 		}
 		stagesUnlocked[0] = 1;
 		weaponsUnlocked[0] = 1;
+		m_aWeaponsUnlockedShowed[0] = 1;
 
 		lastStage = PlayerPrefs.GetInt("lastStage", 0);
 		lastDifficulty = PlayerPrefs.GetInt("lastDifficulty", 0);

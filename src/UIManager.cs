@@ -39,7 +39,8 @@ public class UIManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Leaves the current page and enters the named one; going to the current page enters it again.
+	/// Closes the popups opened over the current page, leaves it and enters the named one; going to
+	/// the current page enters it again.
 	/// </summary>
 	public void GoToPage(string strPageName)
 	{
@@ -50,6 +51,7 @@ public class UIManager : MonoBehaviour
 			return;
 		}
 
+		ClearPopups();
 		if(m_pActivePage != null)
 		{
 			SendPageMessage(m_pActivePage, m_pActivePage.ExitMessage);

@@ -24,7 +24,7 @@ public static class GameDriver
 	/// </summary>
 	public static void Start(Action prefs = null)
 	{
-		string strFile = Path.Combine(Path.GetTempPath(), "sniper-tests-prefs.txt");
+		string strFile = Path.Combine(Path.GetTempPath(), "sniper-tests-prefs-" + Environment.ProcessId + ".txt");
 		File.Delete(strFile);
 		Environment.SetEnvironmentVariable("PLAYERPREFS_FILE", strFile);
 		Environment.SetEnvironmentVariable("AD_SERVER", "http://127.0.0.1:1");
