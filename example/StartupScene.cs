@@ -455,10 +455,10 @@ public static class StartupScene
 		pPage.MissionFailedLabel = Text("tfMissionFailed", pNegative);
 		pPage.MissionFailedResonLabel = Text("tfMissionFailedReason", pNegative);
 
-		// The full score breakdown and the stars belong to the completed-mission layout.
 		pPage.RewardPositive = RewardLayout(pObject, "RewardPositive", "RewardAnimation");
 		GameObject pPositive = pPage.RewardPositive.transform.FindChild("animation").gameObject;
-		UITextField[] aTexts = Texts(pPositive, "tfStealthLabel", "tfStealthPercent", "tfStealthScore",
+		// The score lines that the layouts do not hold are shared by both, so every part of the total shows.
+		UITextField[] aTexts = Texts(pObject, "tfStealthLabel", "tfStealthPercent", "tfStealthScore",
 			"tfTimeSavedLabel", "tfTimeSaved", "tfTimeSavedScore",
 			"tfBulletTimeLabel", "tfBulletTimePercent", "tfBulletTimeScore",
 			"tfDifficultyBonusLabel", "tfDifficultyBonusScore");

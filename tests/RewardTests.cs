@@ -68,11 +68,11 @@ public class RewardTests
 		Assert.Equal("RewardPage", UI.ActivePageName);
 		Assert.False(Shown("RewardNegative"));
 		Assert.Equal("0", Positive("tfStageScore"));
-		Assert.Equal("+1000", Positive("tfStealthScore"));
+		Assert.Equal("+1000", GameDriver.Text("RewardPage/tfStealthScore"));
 		Assert.Equal("100%", Positive("tfAccuracyPercent"));
-		Assert.Equal("+2990", Positive("tfTimeSavedScore"));
-		Assert.Equal("+500", Positive("tfBulletTimeScore"));
-		Assert.Equal("+0", Positive("tfDifficultyBonusScore"));
+		Assert.Equal("+2990", GameDriver.Text("RewardPage/tfTimeSavedScore"));
+		Assert.Equal("+500", GameDriver.Text("RewardPage/tfBulletTimeScore"));
+		Assert.Equal("+0", GameDriver.Text("RewardPage/tfDifficultyBonusScore"));
 		Assert.Equal("5490", Positive("tfTotalScoreText"));
 		Assert.Equal("CONTINUE", Positive("btContinue/tfLabel"));
 		Assert.Equal("SUBMIT SCORE", Positive("btSubmit/tfLabel"));
