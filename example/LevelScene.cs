@@ -32,6 +32,8 @@ public static class LevelScene
 		BuildYard(pLevel.transform);
 		BuildWaypoints();
 		BuildStaticGuards(pLevel.transform, pAssets);
+		if (Application.loadedLevelName == "russian_harbour")
+			BuildHarbourWeather(pLevel.transform);
 	}
 
 	#region Player and cameras
@@ -253,6 +255,29 @@ public static class LevelScene
 			Obj("Waypoint_" + i, pLevel, aWaypoints[i]).tag = ProjectSettings.TAG_WAYPOINT;
 		Obj("Alarm_0", pLevel, new Vector3(-14.0f, 0.0f, 34.0f)).tag = ProjectSettings.TAG_ALARM;
 		Obj("Alarm_1", pLevel, new Vector3(14.0f, 0.0f, 34.0f)).tag = ProjectSettings.TAG_ALARM;
+	}
+
+	/// <summary>
+	/// The harbour's water surface and its light, and the rain, which falls on the harbour only.
+	/// WaterTile looks up PlanarReflection and WaterBase on its parent, SpecularLighting WaterBase on
+	/// its own object, so both hold one sharing the material.
+	/// </summary>
+	static void BuildHarbourWeather(Transform pLevel)
+	{
+		GameObject pLight = Obj("DirectionalLight", pLevel, new Vector3(0.0f, 30.0f, 0.0f));
+		pLight.transform.rotation = Quaternion.Euler(50.0f, -30.0f, 0.0f);
+		pLight.AddComponent<Light>();
+
+		Material pWaterMaterial = new Material("water");
+		GameObject pSurface = Obj("WaterSurface", pLevel, new Vector3(0.0f, WATER_TOP, 63.0f));
+		pSurface.AddComponent<PlanarReflection>();
+		pSurface.AddComponent<WaterBase>().sharedMaterial = pWaterMaterial;
+		GameObject pTile = Obj("WaterTile", pSurface.transform, Vector3.zero);
+		pTile.AddComponent<WaterBase>().sharedMaterial = pWaterMaterial;
+		pTile.AddComponent<SpecularLighting>().specularLight = pLight.transform;
+		pTile.AddComponent<WaterTile>();
+
+		Obj("Rain", pLevel, Vector3.zero).AddComponent<RainController>();
 	}
 
 	/// <summary>

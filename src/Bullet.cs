@@ -54,7 +54,7 @@ public class Bullet : MonoBehaviour
 
 		// The predicted head shot lands at its time: the step ends at the head, so nothing behind it
 		// is reached first.
-		bool bPredictedHit = IsHeadShot && EnemyHeadShoot != null && fTotalTime >= PredictHitTime;
+		bool bPredictedHit = IsHeadShot && fTotalTime >= PredictHitTime;
 		if(bPredictedHit)
 		{
 			kNewPos = PredictHeadHit.point;
@@ -139,7 +139,5 @@ public class Bullet : MonoBehaviour
 				pEnemy.SendMessage("OnBarrellSmokeHit", SendMessageOptions.DontRequireReceiver);
 			}
 		}
-
-		firstHitGameObject.SetActive(false);
 	}
 }

@@ -22,7 +22,6 @@ public class GameManager : MonoBehaviour
 		Slideshow,
 		Playing,
 		Paused,
-		FollowBullet,
 		BossScene,
 		GameOver
 	}
@@ -157,6 +156,7 @@ public class GameManager : MonoBehaviour
 		BroadcastLevelMessage("OnReset");
 		ResetGameState();
 		Application.LoadLevel(CurrentStage.StageName);
+		GameAudioManager.Instance.StopAllSources();
 	}
 
 	public void ReturnToStartPage()
@@ -173,6 +173,11 @@ public class GameManager : MonoBehaviour
 
 	private void LeaveLevel()
 	{
+		// Left from the pause menu: the sources come back from the pause's mute first.
+		if (GameState == GameStates.Paused)
+		{
+			ResumeGame();
+		}
 		BroadcastLevelMessage("OnReset");
 		ResetGameState();
 		uiManager.ClearPopups();
@@ -458,7 +463,7 @@ public class GameManager : MonoBehaviour
 	/// </summary>
 	public bool CanChangeToAlertState()
 	{
-		return GameState == GameStates.Playing || GameState == GameStates.FollowBullet;
+		return GameState == GameStates.Playing;
 	}
 
 	/// <summary>
@@ -585,10 +590,7 @@ public class GameManager : MonoBehaviour
 
 	public void OnPredictionDone()
 	{
-		if (GameState != GameStates.Paused)
-		{
-			TimeManager.Instance.MasterSource.Resume();
-		}
+		TimeManager.Instance.MasterSource.Resume();
 	}
 
 	public bool IsHumanObj(GameObject go)
@@ -611,10 +613,9 @@ public class GameManager : MonoBehaviour
 	/// </summary>
 	public void NotifyShoot(Bullet pBullet)
 	{
-		if (pBullet.IsHeadShot && pBullet.EnemyHeadShoot != null)
+		if (pBullet.IsHeadShot)
 		{
 			pBullet.EnemyHeadShoot.SendMessage("OnPredictionHit");
-			GameState = GameStates.FollowBullet;
 			gameCameraController.FollowBullet(pBullet);
 		}
 	}
@@ -622,7 +623,6 @@ public class GameManager : MonoBehaviour
 	public void OnFollowBulletEnd()
 	{
 		gameCameraController.State = (int)GameCameraController.States.VoidState;
-		GameState = GameStates.Playing;
 	}
 
 	#endregion

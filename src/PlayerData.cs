@@ -27,7 +27,7 @@ public static class PlayerData
 	public static bool UnlockedNewDifficultyShown;
 	public static bool FinalRewardDone;
 
-	private static int[] m_aWeaponsUnlockedShowed = new int[NUM_WEAPONS];
+	private static int[] ms_aWeaponsUnlockedShowed = new int[NUM_WEAPONS];
 
 	public static void Load()
 	{
@@ -41,11 +41,11 @@ public static class PlayerData
 		for(int i = 0; i < NUM_WEAPONS; i++)
 		{
 			weaponsUnlocked[i] = PlayerPrefs.GetInt("weaponsUnlocked_" + i, 0);
-			m_aWeaponsUnlockedShowed[i] = PlayerPrefs.GetInt("weaponsUnlockedShowed_" + i, 0);
+			ms_aWeaponsUnlockedShowed[i] = PlayerPrefs.GetInt("weaponsUnlockedShowed_" + i, 0);
 		}
 		stagesUnlocked[0] = 1;
 		weaponsUnlocked[0] = 1;
-		m_aWeaponsUnlockedShowed[0] = 1;
+		ms_aWeaponsUnlockedShowed[0] = 1;
 
 		lastStage = PlayerPrefs.GetInt("lastStage", 0);
 		lastDifficulty = PlayerPrefs.GetInt("lastDifficulty", 0);
@@ -71,7 +71,7 @@ public static class PlayerData
 		for(int i = 0; i < NUM_WEAPONS; i++)
 		{
 			PlayerPrefs.SetInt("weaponsUnlocked_" + i, weaponsUnlocked[i]);
-			PlayerPrefs.SetInt("weaponsUnlockedShowed_" + i, m_aWeaponsUnlockedShowed[i]);
+			PlayerPrefs.SetInt("weaponsUnlockedShowed_" + i, ms_aWeaponsUnlockedShowed[i]);
 		}
 
 		PlayerPrefs.SetInt("lastStage", lastStage);
@@ -102,11 +102,11 @@ public static class PlayerData
 	/// </summary>
 	public static bool IsWeaponUnlockedShowed(int iWeapon)
 	{
-		return m_aWeaponsUnlockedShowed[iWeapon] > 0;
+		return ms_aWeaponsUnlockedShowed[iWeapon] > 0;
 	}
 
 	public static void SetWeaponUnlockedShowed(int iWeapon)
 	{
-		m_aWeaponsUnlockedShowed[iWeapon] = 1;
+		ms_aWeaponsUnlockedShowed[iWeapon] = 1;
 	}
 }

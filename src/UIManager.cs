@@ -44,12 +44,7 @@ public class UIManager : MonoBehaviour
 	/// </summary>
 	public void GoToPage(string strPageName)
 	{
-		UIPage pPage;
-		if(!m_kPages.TryGetValue(strPageName, out pPage))
-		{
-			Debug.LogWarning("[ UI ] : UIManager::GoToPage -> no page named " + strPageName);
-			return;
-		}
+		UIPage pPage = m_kPages[strPageName];
 
 		ClearPopups();
 		if(m_pActivePage != null)
@@ -65,12 +60,7 @@ public class UIManager : MonoBehaviour
 
 	public void PushPopup(string strPopupName, bool bModal)
 	{
-		UIPopup pPopup;
-		if(!m_kPopups.TryGetValue(strPopupName, out pPopup))
-		{
-			Debug.LogWarning("[ UI ] : UIManager::PushPopup -> no popup named " + strPopupName);
-			return;
-		}
+		UIPopup pPopup = m_kPopups[strPopupName];
 
 		// A popup pushed again while open (another info button) moves to the front and is shown anew.
 		int iIndex = m_kPopupStack.IndexOf(pPopup);

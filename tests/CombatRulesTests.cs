@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The rules the shooting and the guards rest on: damage, combo, prediction, stealth, reload, tagging.
+/// The rules the shooting and the guards rest on: damage, combo, stealth, reload, tagging.
 /// </summary>
 public class CombatRulesTests
 {
@@ -55,43 +55,6 @@ public class CombatRulesTests
 		GameDriver.Do("wait 2.5");
 		Assert.Equal(1, GameDriver.Game.ComboCounter);
 		Assert.False(Level.Active("GameHUD/Combo"));
-		Assert.Empty(GameDriver.Errors());
-	}
-
-	/// <summary>
-	/// A shot at a walking guard is predicted where the guard will be when the bullet arrives: aimed ahead
-	/// on its path and fired as it comes in, it is a head shot.
-	/// </summary>
-	[Fact]
-	public void PredictionMeetsAWalkingGuardsHead()
-	{
-		Level.Start(0, 0, () =>
-		{
-			foreach (WaypointNode pNode in GameDriver.Find("Root_0").GetComponentsInChildren<WaypointNode>())
-			{
-				pNode.StopChance = 0.0f;
-			}
-		});
-		Enemy pGuard = Level.Patrol("Root_0");
-		Level.ScopeAndZoom();
-		// Waits for a stretch of its rectangle (x -24..-16, z 38..48) with 2 m to go before the corner.
-		Level.WaitUntil(() =>
-		{
-			Vector3 v = pGuard.Velocity;
-			Vector3 h = Level.Head(pGuard);
-			float fToCorner = Mathf.Abs(v.x) > Mathf.Abs(v.z) ? Mathf.Abs((v.x > 0 ? -16.0f : -24.0f) - h.x) : Mathf.Abs((v.z > 0 ? 48.0f : 38.0f) - h.z);
-			return v.magnitude > 1.0f && fToCorner > 2.0f;
-		}, 10.0f);
-		Vector3 kVel = pGuard.Velocity;
-		Vector3 kAim = Level.Head(pGuard) + kVel;
-		Level.AimAt(kAim);
-		// Fired as the guard's head is the bullet's flight (and a frame) short of the aimed point.
-		float fLead = kVel.magnitude * ((kAim - GameDriver.Find("PlayerCamera").transform.position).magnitude / Bullet.BULLET_SPEED + EngineHost.FrameLength);
-		Level.WaitUntil(() => Vector3.Dot(kAim - Level.Head(pGuard), kVel.normalized) <= fLead, 1.0f);
-		GameDriver.Shoot();
-		GameDriver.Do("wait 3");
-		Assert.True(pGuard.IsDead);
-		Assert.Equal(GameManager.HEADSHOT_KILL_POINTS, GameDriver.Game.CurrentPoints);
 		Assert.Empty(GameDriver.Errors());
 	}
 

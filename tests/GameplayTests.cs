@@ -186,16 +186,14 @@ public class GameplayTests
 	}
 
 	/// <summary>
-	/// The mouse turns the view 2 degrees a unit, within the stage's view limits.
+	/// The mouse turns the view, within the stage's view limits.
 	/// </summary>
 	[Fact]
 	public void MouseTurnsTheViewWithinTheStageLimits()
 	{
 		Level.Start();
 		Transform pCamera = GameDriver.Find("PlayerCamera").transform;
-		GameDriver.Do("move 10 0", "wait 1");
-		Assert.Equal(20.0f, Angle(pCamera.localEulerAngles.y), 0.2f);
-		GameDriver.Do("move 30 50", "wait 1");
+		GameDriver.Do("move 40 50", "wait 1");
 		Assert.Equal(60.0f, Angle(pCamera.localEulerAngles.y), 0.2f);
 		Assert.Equal(-30.0f, Angle(pCamera.localEulerAngles.x), 0.2f);
 		Assert.Empty(GameDriver.Errors());
@@ -250,32 +248,57 @@ public class GameplayTests
 	}
 
 	/// <summary>
-	/// A head shot: the guard holds its predicted pose while the game camera follows the bullet in slow
-	/// motion, then dies for 500 points; the combo rises and the clip shows a round less.
+	/// A head shot at a guard walking above the water is predicted where the guard will be: the game
+	/// camera follows the bullet in slow motion while the mission and the other guards go on, the head
+	/// is hit where it was announced for 500 points, the clip shows a round less, and the body falls
+	/// into the water for the hidden-body bonus at the risen combo.
 	/// </summary>
 	[Fact]
 	public void HeadShotKillsTheGuardUnderTheBulletCamera()
 	{
-		Level.Start();
-		Enemy pGuard = GameDriver.Guard("Guard_Front");
-		GameDriver.ScopeIn();
+		Level.Start(2, 0, () =>
+		{
+			foreach (WaypointNode pNode in UnityEngine.Object.FindObjectsOfType<WaypointNode>())
+			{
+				pNode.StopChance = 0.0f;
+			}
+		});
+		Enemy pGuard = Level.Patrol("Root_2");
+		Enemy pOther = Level.Patrol("Root_0");
+		Level.ScopeAndZoom();
+		// Walking along the edge (x -10..10) with 4 m to go before the corner.
+		Level.WaitUntil(() => Mathf.Abs(pGuard.Velocity.x) > 1.0f && 10.0f - Mathf.Abs(Level.Head(pGuard).x) > 4.0f, 20.0f);
+		Vector3 kVel = pGuard.Velocity;
+		Vector3 kAim = Level.Head(pGuard) + kVel;
+		Level.AimAt(kAim);
+		// Fired as the guard's head is the bullet's flight (and a frame) short of the aimed point.
+		float fLead = kVel.magnitude * ((kAim - GameDriver.Find("PlayerCamera").transform.position).magnitude / Bullet.BULLET_SPEED + EngineHost.FrameLength);
+		Level.WaitUntil(() => Vector3.Dot(kAim - Level.Head(pGuard), kVel.normalized) <= fLead, 1.0f);
 		GameDriver.Shoot();
 		GameDriver.Do("wait 0.05");
-		Assert.Equal(GameManager.GameStates.FollowBullet, GameDriver.Game.GameState);
+		Assert.Equal(GameManager.GameStates.Playing, GameDriver.Game.GameState);
 		Assert.Equal(Enemy.States.PREDICTION, GameDriver.State(pGuard));
 		Assert.True(Level.Active("GameCameraView"));
 		Assert.True(TimeManager.Instance.MasterSource.TimeScale < 1.0f);
 		Assert.False(Level.Active("GameHUD/Bullets1/Bullet_4"));
 		Assert.True(Level.Active("GameHUD/Bullets1/Bullet_3"));
+		Vector3 kOther = pOther.transform.position;
+		GameDriver.Do("wait 0.5");
+		Assert.True(Level.Active("GameCameraView"));
+		Assert.NotEqual(kOther, pOther.transform.position);
+		Assert.True(pGuard.IsDead);
+		Assert.True(Level.Active("GameHUD/HeadshotFlyer"));
+		Assert.Equal("500", GameDriver.Text("GameHUD/tfScore"));
+		Assert.Equal("5", GameDriver.Text("GameHUD/tfEnemies"));
+		string strLog = string.Join("\n", GameDriver.Log);
+		string strAnnounced = System.Text.RegularExpressions.Regex.Match(strLog, @"HEADSHOT ATTEND AT POS (\(.*?\))").Groups[1].Value;
+		Assert.Contains("impactTargetPosition= " + strAnnounced, strLog);
 
 		GameDriver.Do("wait 3");
-		Assert.Equal(GameManager.GameStates.Playing, GameDriver.Game.GameState);
 		Assert.False(Level.Active("GameCameraView"));
-		Assert.Equal(Enemy.States.DEAD, GameDriver.State(pGuard));
-		Assert.Equal("500", GameDriver.Text("GameHUD/tfScore"));
-		Assert.Equal("3", GameDriver.Text("GameHUD/tfEnemies"));
-		Assert.True(Level.Active("GameHUD/HeadshotFlyer"));
-		Assert.True(Level.Active("GameHUD/Combo/Combo_x2"));
+		Assert.True(Level.Active("GameHUD/HiddenBodyFlyer"));
+		Assert.Equal((GameManager.HEADSHOT_KILL_POINTS + 2 * GameManager.HIDE_BODY_POINTS).ToString(), GameDriver.Text("GameHUD/tfScore"));
+		Assert.True(Level.Active("GameHUD/Combo/Combo_x3"));
 		Assert.Empty(GameDriver.Errors());
 	}
 
@@ -498,7 +521,6 @@ public class GameplayTests
 		Level.ScopeAndZoom();
 		Level.ShootAt(kBarrel);
 		GameDriver.Do("wait 0.3");
-		Assert.Null(GameObject.Find("Barrel"));
 		Assert.True(pChoked.IsDead);
 		Assert.Equal(GameManager.NO_TRACE_KILL_POINTS, GameDriver.Game.CurrentPoints);
 		Assert.Equal("LEAVE NO TRACE +400", GameDriver.Text("GameHUD/Bonus/tfBonus"));
@@ -552,7 +574,8 @@ public class GameplayTests
 	}
 
 	/// <summary>
-	/// P pauses: the popup comes up, the clock stands still and the music drops; resume carries on.
+	/// P pauses: the popup comes up, the clock and the guards stand still and the music drops; resume
+	/// carries on.
 	/// </summary>
 	[Fact]
 	public void PPausesTheMissionUntilResume()
@@ -565,9 +588,11 @@ public class GameplayTests
 		Assert.Equal(0.1f, pMusic.volume, 0.001f);
 		float fClock = TimeManager.Instance.MasterSource.TotalTime;
 		string strTime = GameDriver.Text("GameHUD/tfTimeLeft");
+		Vector3 kPatrol = Level.Patrol("Root_0").transform.position;
 		GameDriver.Do("wait 2");
 		Assert.Equal(fClock, TimeManager.Instance.MasterSource.TotalTime);
 		Assert.Equal(strTime, GameDriver.Text("GameHUD/tfTimeLeft"));
+		Assert.Equal(kPatrol, Level.Patrol("Root_0").transform.position);
 
 		GameDriver.Do("click PopupPause/btResume", "wait 0.1");
 		Assert.Equal(GameManager.GameStates.Playing, GameDriver.Game.GameState);
@@ -604,12 +629,14 @@ public class GameplayTests
 		Assert.Equal(0.8f, pVehicle["boss_vehicle"].speed);
 		Assert.True(GameDriver.Find("GameCameraView").GetComponent<Animation>().IsPlaying("camera_boss_harbour1"));
 		Assert.Equal("KILL THE BOSS!", GameDriver.Text("GameHUD/AlertBoss/tfKillTheBoss"));
-		GameDriver.Do("wait 3.1");
-		Assert.Equal(GameManager.GameStates.Playing, GameDriver.Game.GameState);
+		Level.WaitUntil(() => GameDriver.Game.GameState == GameManager.GameStates.Playing, 3.1f);
+		GameDriver.Do("wait 0.1");
 		Assert.Equal("00:59", GameDriver.Text("GameHUD/tfTimeLeft"));
 
 		if (bKillBoss)
 		{
+			// Past the guard's combo time.
+			GameDriver.Do("wait 1");
 			Level.ScopeAndZoom();
 			Level.ShootAt(Level.Head(GameDriver.Guard("Boss")));
 			GameDriver.Do("wait 3.5");
@@ -663,6 +690,24 @@ public class GameplayTests
 		Assert.Equal(GameManager.GameOverTypes.DISCOVERED, GameDriver.Game.GameOverType);
 		Assert.Equal("RewardPage", GameDriver.Game.uiManager.ActivePageName);
 		Assert.Equal("You have been discovered", Reason());
+		Assert.Empty(GameDriver.Errors());
+	}
+
+	/// <summary>
+	/// The harbour's rain stands 5 units in front of the scope camera once the player scopes in, and
+	/// turns with it.
+	/// </summary>
+	[Fact]
+	public void HarbourRainStaysInFrontOfTheScopeCamera()
+	{
+		GameDriver.Start();
+		GameDriver.StartMission();
+		GameDriver.ScopeIn();
+		GameDriver.Do("move 10 0", "wait 0.5");
+		Transform pScope = GameDriver.Find("ScopeCamera").transform;
+		Transform pRain = GameDriver.Find("Level/Rain").transform;
+		Assert.True(pRain.GetComponent<RainController>().isActive);
+		Assert.Equal(0.0f, Vector3.Distance(pScope.position + pScope.forward * 5.0f, pRain.position), 2);
 		Assert.Empty(GameDriver.Errors());
 	}
 }

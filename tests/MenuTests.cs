@@ -301,28 +301,14 @@ public class MenuTests
 	}
 
 	/// <summary>
-	/// Pause: P stops the clock under the pause popup, Resume goes on; Exit asks, No returns to the
-	/// pause popup, Yes leaves the level for the title screen.
+	/// Exit from the pause popup asks, No returns to the pause popup, Yes leaves the level for the
+	/// title screen; the stage played again has its sounds back from the pause's mute.
 	/// </summary>
 	[Fact]
 	public void PauseAndExitPopups()
 	{
 		GameDriver.Start();
 		GameDriver.StartMission();
-		GameDriver.Do("press P");
-		Assert.Equal("PopupPause", UI.FrontPopup.name);
-		string strTimeLeft = GameDriver.Text("GameHUD/tfTimeLeft");
-		GameDriver.Do("wait 3");
-		Assert.Equal("GAME PAUSED", GameDriver.Text("PopupPause/tfGamePaused"));
-		Assert.Equal(GameManager.GameStates.Paused, GameDriver.Game.GameState);
-		Assert.Equal(strTimeLeft, GameDriver.Text("GameHUD/tfTimeLeft"));
-
-		GameDriver.Do("click PopupPause/btResume");
-		Assert.False(UI.IsPopupInStack("PopupPause"));
-		GameDriver.Do("wait 1.5");
-		Assert.Equal(GameManager.GameStates.Playing, GameDriver.Game.GameState);
-		Assert.NotEqual(strTimeLeft, GameDriver.Text("GameHUD/tfTimeLeft"));
-
 		GameDriver.Do("press P", "click PopupPause/btExit");
 		Assert.Equal("Quit the mission?", GameDriver.Text("PopupExit/tfQuit"));
 		GameDriver.Do("click PopupPause/btResume");
@@ -336,6 +322,17 @@ public class MenuTests
 		Assert.Equal("empty_scene", Application.loadedLevelName);
 		Assert.Equal(GameManager.GameStates.Menu, GameDriver.Game.GameState);
 		Assert.False(TimeManager.Instance.MasterSource.IsPaused);
+
+		GameDriver.StartMission();
+		Assert.False(Assert.Single(Ambients()).mute);
 		Assert.Empty(GameDriver.Errors());
+	}
+
+	/// <summary>
+	/// The stage's ambient loops playing now.
+	/// </summary>
+	internal static AudioSource[] Ambients()
+	{
+		return System.Array.FindAll(GameDriver.Find("GameManagers").GetComponents<AudioSource>(), s => s.isPlaying && s.clip != null && s.clip.name == "ambient_stage1");
 	}
 }

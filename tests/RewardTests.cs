@@ -98,7 +98,7 @@ public class RewardTests
 
 	/// <summary>
 	/// A failed mission: the reason, one star, no record or unlock; Submit sends the score once (also
-	/// after a look at the help), Try again reloads the stage.
+	/// after a look at the help), Try again reloads the stage with one ambient loop.
 	/// </summary>
 	[Fact]
 	public void FailedMissionSubmitHelpAndTryAgain()
@@ -131,6 +131,8 @@ public class RewardTests
 		GameDriver.Do("wait 1");
 		Assert.Equal("PopupTutorial", UI.FrontPopup.name);
 		Assert.Equal(GameManager.GameStates.Slideshow, GameDriver.Game.GameState);
+		GameDriver.Do("click PopupTutorial/btPlay");
+		Assert.Single(Ambients());
 		Assert.Empty(GameDriver.Errors());
 	}
 
@@ -193,7 +195,8 @@ public class RewardTests
 			Assert.Equal(strPopup, UnlockText());
 
 		GameDriver.Restart();
-		Assert.True(PlayerData.UnlockedHard);
+		if (iDifficulty == 1)
+			Assert.True(PlayerData.UnlockedHard);
 		for (int i = 1; i < 4; i++)
 			Assert.Equal(i == iWeapon, PlayerData.IsWeaponUnlocked(i));
 		Assert.Empty(GameDriver.Errors());

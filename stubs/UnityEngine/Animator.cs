@@ -14,7 +14,6 @@ namespace UnityEngine
 	public struct AnimatorStateInfo
 	{
 		public int nameHash;
-		public bool IsName(string name) { return Animator.StringToHash(name) == nameHash; }
 	}
 
 	public sealed class RuntimeAnimatorController : Object
@@ -32,8 +31,6 @@ namespace UnityEngine
 			m_Layers[layer].Add(new KeyValuePair<string, string[]>(fullName, conditions));
 			return this;
 		}
-
-		public int layerCount { get { return m_Layers.Count; } }
 
 		/// <summary>The full name of the layer's current state for these parameters (null: no such layer).</summary>
 		internal string CurrentState(int layer, Animator a)
@@ -63,11 +60,10 @@ namespace UnityEngine
 		public float speed = 1f;
 		public float playbackTime;
 		public float recorderStartTime;
-		public float recorderStopTime;
 		readonly Dictionary<string, float> m_Floats = new Dictionary<string, float>();
 		readonly Dictionary<string, bool> m_Bools = new Dictionary<string, bool>();
 		float m_Time;
-		bool m_Recording, m_Playback;
+		bool m_Playback;
 
 		/// <summary>A stable 32-bit hash of the name (FNV-1a of its UTF-8 bytes).</summary>
 		public static int StringToHash(string name)
@@ -109,18 +105,9 @@ namespace UnityEngine
 			return null;
 		}
 
-		public void StartRecording(int frameCount)
-		{
-			m_Recording = true;
-			recorderStartTime = m_Time;
-		}
+		public void StartRecording(int frameCount) { recorderStartTime = m_Time; }
 
-		public void StopRecording()
-		{
-			if (m_Recording)
-				recorderStopTime = m_Time;
-			m_Recording = false;
-		}
+		public void StopRecording() { }
 
 		public void StartPlayback()
 		{

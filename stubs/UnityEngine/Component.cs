@@ -87,8 +87,6 @@ namespace UnityEngine
 			return StartCoroutine((IEnumerator)m.Invoke(this, null));
 		}
 
-		public void StopAllCoroutines() { Coroutine.StopAll(this); }
-
 		internal override void CopyFrom(Component src, Dictionary<Object, Object> map)
 		{
 			base.CopyFrom(src, map);

@@ -15,16 +15,13 @@ namespace UnityEngine
 
 	public static class Input
 	{
-		internal static readonly HashSet<KeyCode> s_Held = new HashSet<KeyCode>(), s_Down = new HashSet<KeyCode>(), s_Up = new HashSet<KeyCode>();
-		internal static readonly HashSet<int> s_MouseHeld = new HashSet<int>(), s_MouseDown = new HashSet<int>(), s_MouseUp = new HashSet<int>();
+		internal static readonly HashSet<KeyCode> s_Held = new HashSet<KeyCode>(), s_Down = new HashSet<KeyCode>();
+		internal static readonly HashSet<int> s_MouseHeld = new HashSet<int>(), s_MouseDown = new HashSet<int>();
 		internal static readonly Dictionary<string, float> s_Axes = new Dictionary<string, float>();
 
 		public static bool GetKey(KeyCode key) { return s_Held.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return s_Down.Contains(key); }
-		public static bool GetKeyUp(KeyCode key) { return s_Up.Contains(key); }
-		public static bool GetMouseButton(int button) { return s_MouseHeld.Contains(button); }
 		public static bool GetMouseButtonDown(int button) { return s_MouseDown.Contains(button); }
-		public static bool GetMouseButtonUp(int button) { return s_MouseUp.Contains(button); }
 
 		/// <summary>"Mouse X", "Mouse Y", "Mouse ScrollWheel"; 0 for other axes.</summary>
 		public static float GetAxis(string axisName)
@@ -40,7 +37,7 @@ namespace UnityEngine
 		static readonly List<KeyCode> s_PressedLastFrame = new List<KeyCode>();
 		static readonly List<GameObject> s_Clicks = new List<GameObject>();
 
-		/// <summary>GetKeyDown (and GetKey) for one frame, GetKeyUp the frame after.</summary>
+		/// <summary>GetKeyDown (and GetKey) for one frame.</summary>
 		public static void PressKey(KeyCode k) { s_Queued.Add(() => { Down(k); s_PressedLastFrame.Add(k); }); }
 		public static void HoldKey(KeyCode k) { s_Queued.Add(() => Down(k)); }
 		public static void ReleaseKey(KeyCode k) { s_Queued.Add(() => Up(k)); }
@@ -52,7 +49,7 @@ namespace UnityEngine
 
 		public static void MouseButtonUp(int b)
 		{
-			s_Queued.Add(() => { if (Input.s_MouseHeld.Remove(b)) Input.s_MouseUp.Add(b); });
+			s_Queued.Add(() => Input.s_MouseHeld.Remove(b));
 		}
 
 		public static void MoveMouse(float dx, float dy)
@@ -71,11 +68,7 @@ namespace UnityEngine
 				Input.s_Down.Add(k);
 		}
 
-		static void Up(KeyCode k)
-		{
-			if (Input.s_Held.Remove(k))
-				Input.s_Up.Add(k);
-		}
+		static void Up(KeyCode k) { Input.s_Held.Remove(k); }
 
 		static void AddAxis(string axis, float v) { Input.s_Axes[axis] = Input.GetAxis(axis) + v; }
 
@@ -83,9 +76,7 @@ namespace UnityEngine
 		internal static List<GameObject> BeginFrame()
 		{
 			Input.s_Down.Clear();
-			Input.s_Up.Clear();
 			Input.s_MouseDown.Clear();
-			Input.s_MouseUp.Clear();
 			Input.s_Axes.Clear();
 			s_Clicks.Clear();
 			foreach (KeyCode k in s_PressedLastFrame.ToArray())
@@ -104,10 +95,8 @@ namespace UnityEngine
 			s_Clicks.Clear();
 			Input.s_Held.Clear();
 			Input.s_Down.Clear();
-			Input.s_Up.Clear();
 			Input.s_MouseHeld.Clear();
 			Input.s_MouseDown.Clear();
-			Input.s_MouseUp.Clear();
 			Input.s_Axes.Clear();
 		}
 	}

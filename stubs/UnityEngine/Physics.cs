@@ -27,8 +27,6 @@ namespace UnityEngine
 
 		/// <summary>The layer's index in EngineHost.Layers, or -1.</summary>
 		public static int NameToLayer(string layerName) { return Array.IndexOf(EngineHost.Layers, layerName); }
-
-		public static string LayerToName(int layer) { return layer >= 0 && layer < 32 ? EngineHost.Layers[layer] ?? "" : ""; }
 	}
 
 	public class Collider : Component

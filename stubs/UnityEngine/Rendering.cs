@@ -149,7 +149,6 @@ namespace UnityEngine
 		public void SetTexture(string propertyName, Texture texture) { m_Textures[propertyName] = texture; }
 		public Texture GetTexture(string propertyName) { Texture t; return m_Textures.TryGetValue(propertyName, out t) ? t : null; }
 		public void SetVector(string propertyName, Vector4 vector) { m_Vectors[propertyName] = vector; }
-		public Vector4 GetVector(string propertyName) { Vector4 v; m_Vectors.TryGetValue(propertyName, out v); return v; }
 	}
 
 	public class Renderer : Component

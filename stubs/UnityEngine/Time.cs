@@ -12,7 +12,6 @@ namespace UnityEngine
 		public static float fixedDeltaTime = 0.02f;
 
 		public static float time { get { return (float)(s_InFixedStep ? s_FixedTime : s_Time); } }
-		public static float fixedTime { get { return (float)s_FixedTime; } }
 		public static float deltaTime { get { return s_InFixedStep ? fixedDeltaTime : s_DeltaTime; } }
 		public static float realtimeSinceStartup { get { return (float)s_RealTime; } }
 		public static int frameCount { get; private set; }
