@@ -26,9 +26,7 @@ public static class AdBanner
 
 		AdTagManager2 pAds = pBanner.AddComponent<AdTagManager2>();
 		pAds.ZoneId = ZONE_ID;
-		pAds.EnablePolling = false;
-		pAds.EnableLogging = false;
-		pAds.BaseUrl = strServer.TrimEnd('/') + "/ads/www/delivery/ajs.php";
 		pAds.Location = strServer.TrimEnd('/') + "/";
+		pAds.BaseUrl = pAds.Location + "ads/www/delivery/ajs.php";
 	}
 }

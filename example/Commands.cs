@@ -20,7 +20,8 @@ public static class Commands
 		int iButton;
 		float fX, fY;
 
-		switch(aWords[0].ToLowerInvariant())
+		string strVerb = aWords[0].ToLowerInvariant();
+		switch(strVerb)
 		{
 			case "quit":
 				return false;
@@ -49,9 +50,9 @@ public static class Commands
 					Console.WriteLine("unknown key " + strArg);
 					return true;
 				}
-				if(aWords[0].ToLowerInvariant() == "press")
+				if(strVerb == "press")
 					InputHost.PressKey(eKey);
-				else if(aWords[0].ToLowerInvariant() == "hold")
+				else if(strVerb == "hold")
 					InputHost.HoldKey(eKey);
 				else
 					InputHost.ReleaseKey(eKey);
@@ -60,7 +61,7 @@ public static class Commands
 			case "mouseup":
 				if(aWords.Length != 2 || !int.TryParse(aWords[1], out iButton) || iButton < 0 || iButton > 1)
 					return Usage();
-				if(aWords[0].ToLowerInvariant() == "mousedown")
+				if(strVerb == "mousedown")
 					InputHost.MouseButtonDown(iButton);
 				else
 					InputHost.MouseButtonUp(iButton);

@@ -25,7 +25,6 @@ public static class LevelScene
 		pAssets.SimpleEnemyPrefab = BuildGuardPrefab("SimpleEnemy", Enemy.EnemyClass.SIMPLE, pRadarPrefab, pAnimator);
 		pAssets.SoldierEnemyPrefab = BuildGuardPrefab("SoldierEnemy", Enemy.EnemyClass.SOLDIER, pRadarPrefab, pAnimator);
 		pAssets.WaterSplashPrefab = EngineHost.Prefab("WaterSplash");
-		pAssets.WaterSplashPrefab.AddComponent<MeshRenderer>();
 
 		BuildPlayer();
 		BuildGameCamera();
@@ -54,7 +53,6 @@ public static class LevelScene
 		pController.normalWeaponPos = new Vector3(0.2f, -0.25f, 0.5f);
 		pController.normalWeaponRot = new Vector3(0.0f, -5.0f, 0.0f);
 		pController.aimWeaponPos = new Vector3(0.0f, -0.1f, 0.3f);
-		pController.aimWeaponRot = Vector3.zero;
 		pCameraGo.AddComponent<SmoothMouseLook>();
 		pCameraGo.AddComponent<DepthOfField>();
 		pCameraGo.AddComponent<DepthOfFieldController>();
@@ -75,7 +73,7 @@ public static class LevelScene
 		FOVControl pFov = pScopeGo.AddComponent<FOVControl>();
 		pFov.ZoomFOVLevels = new float[] { 20.0f, 12.0f, 7.0f, 4.0f, 2.0f };
 		pFov.ZoomAmount = 1.0f;
-		Obj("Lens", pCameraGo.transform, new Vector3(0.0f, 0.0f, 0.3f)).AddComponent<MeshRenderer>();
+		Obj("Lens", pCameraGo.transform, new Vector3(0.0f, 0.0f, 0.3f));
 		Obj("Crosshair", pCameraGo.transform, new Vector3(0.0f, 0.0f, 1.0f));
 		Obj("BulletSpawnPoint", pCameraGo.transform, new Vector3(0.0f, 0.0f, 0.5f));
 
@@ -209,7 +207,6 @@ public static class LevelScene
 
 		GameObject pVehicle = Obj("BossVehicle", pLevel, new Vector3(0.0f, 0.0f, 44.0f));
 		pVehicle.tag = ProjectSettings.TAG_BOSS_VEHICLE;
-		pVehicle.AddComponent<MeshRenderer>();
 		AddClip(pVehicle.AddComponent<Animation>(), "boss_vehicle", 40.0f);
 		Enemy pBoss = PlaceGuard(pAssets.SoldierEnemyPrefab, "Boss", pVehicle.transform, Vector3.zero, 180.0f);
 		pBoss.transform.localPosition = Vector3.zero;

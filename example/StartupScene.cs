@@ -12,6 +12,11 @@ public static class StartupScene
 	/// </summary>
 	static readonly Vector3 UI_POSITION = new Vector3(0f, 10000f, 0f);
 
+	/// <summary>
+	/// The controls' texts, on the loading page, the help's first page and the pause and tutorial popups.
+	/// </summary>
+	static readonly string[] CONTROL_TEXTS = { "tfHelpAim", "tfHelpShoot", "tfHelpZoom", "tfHelpReload", "tfHelpSuperShot", "tfSpaceBar" };
+
 	public static void Build()
 	{
 		GameObject pManagers = Obj("GameManagers", null);
@@ -26,7 +31,6 @@ public static class StartupScene
 		Obj("LanguageSelector", pManagers).AddComponent<LocalizationUtils>();
 
 		GameObject pUI = Obj("UI", null);
-		pUI.layer = LayerMask.NameToLayer("UI");
 		pGame.uiManager = pUI.AddComponent<UIManager>();
 
 		BuildStartPage(pUI);
@@ -59,16 +63,13 @@ public static class StartupScene
 	// Helpers
 
 	/// <summary>
-	/// A new object under pParent, on the parent's layer.
+	/// A new object under pParent.
 	/// </summary>
 	static GameObject Obj(string strName, GameObject pParent)
 	{
 		GameObject pObject = new GameObject(strName);
 		if(pParent != null)
-		{
 			pObject.transform.parent = pParent.transform;
-			pObject.layer = pParent.layer;
-		}
 		return pObject;
 	}
 
@@ -76,7 +77,6 @@ public static class StartupScene
 	{
 		UITextField pText = Obj(strName, pParent).AddComponent<UITextField>();
 		pText.text = strText;
-		pText.color = Color.white;
 		return pText;
 	}
 
@@ -126,11 +126,10 @@ public static class StartupScene
 	/// <summary>
 	/// The sound toggle pair: "btSoundOn" shows while audio is on (a click turns it off), "btSoundOff" the other way.
 	/// </summary>
-	static UIButton[] SoundButtons(GameObject pParent)
+	static void SoundButtons(GameObject pParent, out UIButton pOn, out UIButton pOff)
 	{
-		return new UIButton[] {
-			Button("btSoundOn", pParent, pParent, "OnSoundOnClick"),
-			Button("btSoundOff", pParent, pParent, "OnSoundOffClick") };
+		pOn = Button("btSoundOn", pParent, pParent, "OnSoundOnClick");
+		pOff = Button("btSoundOff", pParent, pParent, "OnSoundOffClick");
 	}
 
 	static UITextField[] Texts(GameObject pParent, params string[] aNames)
@@ -157,9 +156,7 @@ public static class StartupScene
 		GameObject pBar = pNav.gameObject;
 		pNav.HighscoresButton = Button("btHighscores", pBar, pBar, "OnHighScoreClick");
 		pNav.HelpButton = Button("btHelp", pBar, pBar, "OnHelpClickStartPage");
-		UIButton[] aSound = SoundButtons(pBar);
-		pNav.SoundOnButton = aSound[0];
-		pNav.SoundOffButton = aSound[1];
+		SoundButtons(pBar, out pNav.SoundOnButton, out pNav.SoundOffButton);
 		Button("btPortal", pBar, pBar, "OnNorronorClick");
 	}
 
@@ -299,7 +296,7 @@ public static class StartupScene
 	{
 		GameObject pObject = Page(pUI, "LoadingPage", "OnEnterLoadingPage");
 		LoadingPage pPage = pObject.AddComponent<LoadingPage>();
-		UITextField[] aTexts = Texts(pObject, "tfHelpAim", "tfHelpShoot", "tfHelpZoom", "tfHelpReload", "tfHelpSuperShot", "tfSpaceBar");
+		UITextField[] aTexts = Texts(pObject, CONTROL_TEXTS);
 		pPage.TextField1 = aTexts[0];
 		pPage.TextField2 = aTexts[1];
 		pPage.TextField3 = aTexts[2];
@@ -320,7 +317,7 @@ public static class StartupScene
 		pPage.HelpPage1 = Obj("HelpPage1", pObject);
 		pPage.HelpPage2 = Obj("HelpPage2", pObject);
 		pPage.HelpPage3 = Obj("HelpPage3", pObject);
-		UITextField[] aPage1 = Texts(pPage.HelpPage1, "tfHelpAim", "tfHelpShoot", "tfHelpZoom", "tfHelpReload", "tfHelpSuperShot", "tfSpaceBar");
+		UITextField[] aPage1 = Texts(pPage.HelpPage1, CONTROL_TEXTS);
 		UITextField[] aPage2 = Texts(pPage.HelpPage2, "tfHelpStealth", "tfFocusBar", "tfAlertBar", "tfHeadshotsHideBody", "tfCombo");
 		UITextField[] aPage3 = Texts(pPage.HelpPage3, "tfEasy", "tfEasyInfo", "tfMedium", "tfMediumInfo", "tfHard", "tfHardInfo");
 		pPage.TextField1 = aPage1[0];
@@ -424,9 +421,7 @@ public static class StartupScene
 		pNav.PauseButton = Button("btPause", pBar, pBar, "OnPauseClick");
 		pNav.PlayButton = Button("btPlay", pBar, pBar, "OnPlayClick");
 		pNav.PlayButton.gameObject.SetActive(false);
-		UIButton[] aSound = SoundButtons(pBar);
-		pNav.SoundOnButton = aSound[0];
-		pNav.SoundOffButton = aSound[1];
+		SoundButtons(pBar, out pNav.SoundOnButton, out pNav.SoundOffButton);
 		pObject.SetActive(false);
 		return pHUD;
 	}
@@ -508,7 +503,7 @@ public static class StartupScene
 		GameObject pObject = Popup(pUI, "PopupPause");
 		PopupPause pPopup = pObject.AddComponent<PopupPause>();
 		pPopup.GamePausedLabel = Text("tfGamePaused", pObject);
-		UITextField[] aTexts = Texts(pObject, "tfHelpAim", "tfHelpShoot", "tfHelpZoom", "tfHelpReload", "tfHelpSuperShot", "tfSpaceBar");
+		UITextField[] aTexts = Texts(pObject, CONTROL_TEXTS);
 		pPopup.TextField1 = aTexts[0];
 		pPopup.TextField2 = aTexts[1];
 		pPopup.TextField3 = aTexts[2];
@@ -518,9 +513,7 @@ public static class StartupScene
 		pPopup.TextFieldPause = Text("tfPauseKey", pObject, "P");
 		Button("btResume", pObject, pObject, "OnResumeClick", "RESUME");
 		Button("btExit", pObject, pObject, "OnExitClick", "EXIT");
-		UIButton[] aSound = SoundButtons(pObject);
-		pPopup.SoundOnButton = aSound[0];
-		pPopup.SoundOffButton = aSound[1];
+		SoundButtons(pObject, out pPopup.SoundOnButton, out pPopup.SoundOffButton);
 		pObject.SetActive(false);
 	}
 
@@ -564,7 +557,7 @@ public static class StartupScene
 	{
 		GameObject pObject = Popup(pUI, "PopupTutorial");
 		PopupTutorial pPopup = pObject.AddComponent<PopupTutorial>();
-		UITextField[] aTexts = Texts(pObject, "tfHelpAim", "tfHelpShoot", "tfHelpZoom", "tfHelpReload", "tfHelpSuperShot", "tfSpaceBar");
+		UITextField[] aTexts = Texts(pObject, CONTROL_TEXTS);
 		pPopup.TextField1 = aTexts[0];
 		pPopup.TextField2 = aTexts[1];
 		pPopup.TextField3 = aTexts[2];

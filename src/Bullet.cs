@@ -77,7 +77,7 @@ public class Bullet : MonoBehaviour
 
 				if(pNearMiss != null)
 				{
-					if(pNearMiss.bullet != this && !pNearMiss.enemy.IsDead)
+					if(pNearMiss.bullet != this)
 					{
 						pNearMiss.bullet = this;
 						pNearMiss.enemy.OnBulletNearMiss(fTotalTime);

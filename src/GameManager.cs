@@ -51,10 +51,10 @@ public class GameManager : MonoBehaviour
 
 	public static Dictionary<string, WeaponData> Weapons = new Dictionary<string, WeaponData>
 	{
-		{ "WEAPON1", new WeaponData { WeaponID = 0, AmmoClip = 1, StatAmmo = 5, ReloadTime = 2.5f, ShootSpeed = 1.2f, Damage = 1.5f, Recoil = 2.0f, Stability = 0.8f, StatDamage = 7, StatStability = 8, StatReload = 4, StatNoise = 5, ShotSound = "shot_weapon1" } },
-		{ "WEAPON2", new WeaponData { WeaponID = 1, AmmoClip = 2, StatAmmo = 8, ReloadTime = 2.0f, ShootSpeed = 0.6f, Damage = 1.2f, Recoil = 1.5f, Stability = 0.6f, StatDamage = 6, StatStability = 6, StatReload = 6, StatNoise = 6, ShotSound = "shot_weapon2" } },
-		{ "WEAPON3", new WeaponData { WeaponID = 2, AmmoClip = 3, StatAmmo = 20, ReloadTime = 1.5f, ShootSpeed = 0.12f, Damage = 0.6f, Recoil = 0.8f, Stability = 0.4f, StatDamage = 3, StatStability = 4, StatReload = 8, StatNoise = 3, ShotSound = "shot_weapon3" } },
-		{ "WEAPON4", new WeaponData { WeaponID = 3, AmmoClip = 4, StatAmmo = 10, ReloadTime = 3.0f, ShootSpeed = 1.5f, Damage = 2.5f, Recoil = 3.0f, Stability = 0.5f, StatDamage = 10, StatStability = 5, StatReload = 3, StatNoise = 9, ShotSound = "shot_weapon4" } }
+		{ "WEAPON1", new WeaponData { WeaponID = 0, AmmoClip = 1, StatAmmo = 5, ReloadTime = 2.5f, ShootSpeed = 1.2f, Damage = 1.5f, Recoil = 2.0f, StatDamage = 7, StatStability = 8, StatReload = 4, ShotSound = "shot_weapon1" } },
+		{ "WEAPON2", new WeaponData { WeaponID = 1, AmmoClip = 2, StatAmmo = 8, ReloadTime = 2.0f, ShootSpeed = 0.6f, Damage = 1.2f, Recoil = 1.5f, StatDamage = 6, StatStability = 6, StatReload = 6, ShotSound = "shot_weapon2" } },
+		{ "WEAPON3", new WeaponData { WeaponID = 2, AmmoClip = 3, StatAmmo = 20, ReloadTime = 1.5f, ShootSpeed = 0.12f, Damage = 0.6f, Recoil = 0.8f, StatDamage = 3, StatStability = 4, StatReload = 8, ShotSound = "shot_weapon3" } },
+		{ "WEAPON4", new WeaponData { WeaponID = 3, AmmoClip = 4, StatAmmo = 10, ReloadTime = 3.0f, ShootSpeed = 1.5f, Damage = 2.5f, Recoil = 3.0f, StatDamage = 10, StatStability = 5, StatReload = 3, ShotSound = "shot_weapon4" } }
 	};
 
 	// StageName holds the level that LoadStage loads.
@@ -176,11 +176,10 @@ public class GameManager : MonoBehaviour
 		// Left from the pause menu: the sources come back from the pause's mute first.
 		if (GameState == GameStates.Paused)
 		{
-			ResumeGame();
+			BroadcastLevelMessage("OnResume");
 		}
 		BroadcastLevelMessage("OnReset");
 		ResetGameState();
-		uiManager.ClearPopups();
 		Application.LoadLevel("empty_scene");
 		GameAudioManager.Instance.StopAllSources();
 		GameAudioManager.Instance.PlayUIMusic();
@@ -255,7 +254,6 @@ public class GameManager : MonoBehaviour
 	/// </summary>
 	public void StartGameplaySession()
 	{
-		uiManager.PopPopup();
 		uiManager.GoToPage("GameHUD");
 
 		gameCameraController.State = (int)GameCameraController.States.VoidState;
@@ -531,7 +529,6 @@ public class GameManager : MonoBehaviour
 		fader.StartFadeOut(0.5f, 0.0f);
 
 		RewardPage.HasToSubmit = true;
-		uiManager.ClearPopups();
 		uiManager.GoToPage("RewardPage");
 	}
 

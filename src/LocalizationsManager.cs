@@ -10,15 +10,15 @@ public class LocalizationsManager
 {
 	private const string STRINGS_PATH = "Localization/strings_en";
 
-	private static LocalizationsManager m_pInstance;
+	private static LocalizationsManager ms_pInstance;
 
 	public static LocalizationsManager Instance
 	{
 		get
 		{
-			if(m_pInstance == null)
-				m_pInstance = new LocalizationsManager();
-			return m_pInstance;
+			if(ms_pInstance == null)
+				ms_pInstance = new LocalizationsManager();
+			return ms_pInstance;
 		}
 	}
 

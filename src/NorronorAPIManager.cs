@@ -2,9 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// Talks to the game portal's sign-in and highscore service, which lives in the web page that hosts
-/// the game: each request is a call into the page's script through Application.ExternalCall. The
-/// portal is not part of this game and is not rebuilt; without a browser, the engine stand-in's
-/// BrowserPage prints and keeps the calls.
+/// the game: each request is a call into the page's script through Application.ExternalCall.
 /// </summary>
 public class NorronorAPIManager : MonoBehaviour
 {

@@ -73,7 +73,7 @@ public class AdBannerTests
 	}
 
 	/// <summary>
-	/// Issue 7: the banner's material gets the zone's JPEG, then both trackers are hit once.
+	/// The banner's material gets the zone's JPEG, then both trackers are hit once.
 	/// </summary>
 	[Fact]
 	public void BannerShowsTheJpegAndHitsBothTrackers()

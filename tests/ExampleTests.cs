@@ -8,7 +8,7 @@ using Xunit;
 public class ExampleTests
 {
 	/// <summary>
-	/// Issue 6: the program opens on the title screen, a typed click reaches the next page, quit
+	/// The program opens on the title screen, a typed click reaches the next page, quit
 	/// ends the reading.
 	/// </summary>
 	[Fact]

@@ -195,6 +195,7 @@ public class MenuTests
 		Assert.Equal("Finish a mission on Medium to unlock", GameDriver.Text("WeaponLock/tfUnlockText"));
 		GameDriver.Do("click ChoosePage/btPlay", "press Space");
 		Assert.Equal("ChoosePage", UI.ActivePageName);
+		Assert.Equal(0, PlayerData.currentWeapon);
 
 		GameDriver.Do("click ChoosePage/btWeaponRight");
 		Assert.Equal("Kill 35 enemies to unlock \n ( 12/35 )", GameDriver.Text("WeaponLock/tfUnlockText"));

@@ -9,10 +9,6 @@ namespace DALTETEC.Core
 		public static string MillisecondsToTime(float fSeconds, bool bShowHundredths)
 		{
 			int iHundredths = (int)(fSeconds * 100.0f);
-			if (iHundredths < 0)
-			{
-				iHundredths = 0;
-			}
 
 			string strTime = string.Format("{0:00}:{1:00}", iHundredths / 6000, (iHundredths / 100) % 60);
 			if (bShowHundredths)

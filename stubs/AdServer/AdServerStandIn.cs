@@ -129,7 +129,7 @@ public class AdServerStandIn
 	/// A blank grey baseline JPEG: one grey component, every block DC 0 and end of block, each
 	/// coded by a one-bit Huffman code.
 	/// </summary>
-	public static byte[] Jpeg(int iWidth, int iHeight)
+	static byte[] Jpeg(int iWidth, int iHeight)
 	{
 		List<byte> aBytes = new List<byte> { 0xFF, 0xD8 };
 		aBytes.AddRange(new byte[] { 0xFF, 0xE0, 0, 16, (byte)'J', (byte)'F', (byte)'I', (byte)'F', 0, 1, 1, 0, 0, 1, 0, 1, 0, 0 });

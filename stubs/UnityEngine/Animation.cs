@@ -1,18 +1,13 @@
 // Stand-in for Unity 4's legacy Animation, AnimationState and AnimationClip: named clips with a
 // length (placeholder clips carry no curves), states whose time advances by speed * deltaTime while
-// playing; a clip that is not looping stops at its end with normalizedTime held at 1.
+// playing; a clip stops at its end with normalizedTime held at 1.
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum WrapMode { Default = 0, Once = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
-
 	public sealed class AnimationClip : Object
 	{
 		public float length;
-		public WrapMode wrapMode;
-
-		public AnimationClip() { }
 
 		/// <summary>Stub-only: a blank placeholder clip of that length.</summary>
 		public AnimationClip(string name, float length)
@@ -29,13 +24,11 @@ namespace UnityEngine
 		public float time;
 		public float speed = 1f;
 		public bool enabled;
-		public WrapMode wrapMode;
 
 		internal AnimationState(string name, AnimationClip clip)
 		{
 			this.name = name;
 			this.clip = clip;
-			wrapMode = clip.wrapMode;
 		}
 
 		public float length { get { return clip.length; } }
@@ -46,30 +39,16 @@ namespace UnityEngine
 			set { time = value * length; }
 		}
 
-		bool Loops { get { return wrapMode == WrapMode.Loop || wrapMode == WrapMode.PingPong; } }
-
 		internal void Advance(float dt)
 		{
 			if (!enabled)
 				return;
 			time += speed * dt;
-			if (Loops)
-				return;
-			if (speed >= 0f && time >= length)
+			if (time >= length)
 			{
 				time = length;
 				enabled = false;
 			}
-			else if (speed < 0f && time <= 0f)
-			{
-				time = 0f;
-				enabled = false;
-			}
-		}
-
-		internal AnimationState Clone()
-		{
-			return new AnimationState(name, clip) { time = time, speed = speed, enabled = enabled, wrapMode = wrapMode };
 		}
 	}
 
@@ -82,8 +61,6 @@ namespace UnityEngine
 		public AnimationClip clip { get { return m_Clip; } set { m_Clip = value; } }
 
 		public AnimationState this[string name] { get { return m_States.Find(s => s.name == name); } }
-
-		public bool isPlaying { get { return m_States.Exists(s => s.enabled); } }
 
 		public bool IsPlaying(string name)
 		{
@@ -133,16 +110,6 @@ namespace UnityEngine
 			}
 		}
 
-		public void Stop(string name)
-		{
-			AnimationState s = this[name];
-			if (s != null)
-			{
-				s.enabled = false;
-				s.time = 0f;
-			}
-		}
-
 		public void Rewind()
 		{
 			foreach (AnimationState s in m_States)
@@ -156,15 +123,6 @@ namespace UnityEngine
 		{
 			foreach (AnimationState s in m_States)
 				s.Advance(deltaTime);
-		}
-
-		internal override void CopyFrom(Component src, Dictionary<Object, Object> map)
-		{
-			base.CopyFrom(src, map);
-			Animation a = (Animation)src;
-			m_Clip = a.m_Clip;
-			foreach (AnimationState s in a.m_States)
-				m_States.Add(s.Clone());
 		}
 	}
 }

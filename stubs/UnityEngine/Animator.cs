@@ -132,10 +132,6 @@ namespace UnityEngine
 			Animator a = (Animator)src;
 			runtimeAnimatorController = a.runtimeAnimatorController;
 			speed = a.speed;
-			foreach (KeyValuePair<string, float> p in a.m_Floats)
-				m_Floats[p.Key] = p.Value;
-			foreach (KeyValuePair<string, bool> p in a.m_Bools)
-				m_Bools[p.Key] = p.Value;
 		}
 	}
 }

@@ -6,7 +6,7 @@ using System.Globalization;
 
 namespace UnityEngine
 {
-	public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
+	public enum LogType { Error = 0, Warning = 2, Log = 3, Exception = 4 }
 
 	public static class Application
 	{
@@ -15,11 +15,9 @@ namespace UnityEngine
 		static LogCallback s_LogCallback;
 
 		public static string loadedLevelName { get; internal set; } = "";
-		public static int loadedLevel { get; internal set; } = -1;
 
 		/// <summary>Outside a frame the level loads at once; inside one, at the end of that frame.</summary>
 		public static void LoadLevel(string name) { EngineHost.LoadLevel(name); }
-		public static void LoadLevel(int index) { EngineHost.LoadLevel(index); }
 
 		public static void ExternalEval(string script) { BrowserPage.Record("eval: " + script); }
 

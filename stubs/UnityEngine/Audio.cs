@@ -8,8 +8,6 @@ namespace UnityEngine
 {
 	public sealed class AudioClip : Object
 	{
-		public int frequency { get; private set; }
-		public int channels { get; private set; }
 		public float length { get; private set; }
 
 		/// <summary>Reads a RIFF/WAVE header: sample rate, channels, bits and data size give the length.</summary>
@@ -19,19 +17,19 @@ namespace UnityEngine
 			clip.name = name;
 			if (wav.Length < 12 || Encoding.ASCII.GetString(wav, 0, 4) != "RIFF" || Encoding.ASCII.GetString(wav, 8, 4) != "WAVE")
 				return clip;
-			int bits = 16, pos = 12;
+			int bits = 16, pos = 12, channels = 0, frequency = 0;
 			while (pos + 8 <= wav.Length)
 			{
 				string id = Encoding.ASCII.GetString(wav, pos, 4);
 				int size = BitConverter.ToInt32(wav, pos + 4);
 				if (id == "fmt " && pos + 24 <= wav.Length)
 				{
-					clip.channels = BitConverter.ToInt16(wav, pos + 10);
-					clip.frequency = BitConverter.ToInt32(wav, pos + 12);
+					channels = BitConverter.ToInt16(wav, pos + 10);
+					frequency = BitConverter.ToInt32(wav, pos + 12);
 					bits = BitConverter.ToInt16(wav, pos + 22);
 				}
-				else if (id == "data" && clip.channels > 0 && clip.frequency > 0 && bits > 0)
-					clip.length = (float)size / (clip.channels * (bits / 8)) / clip.frequency;
+				else if (id == "data" && channels > 0 && frequency > 0 && bits > 0)
+					clip.length = (float)size / (channels * (bits / 8)) / frequency;
 				pos += 8 + size + (size & 1);
 			}
 			return clip;
@@ -97,17 +95,6 @@ namespace UnityEngine
 				time %= clip.length;
 			else
 				Stop();
-		}
-
-		internal override void CopyFrom(Component src, Dictionary<Object, Object> map)
-		{
-			base.CopyFrom(src, map);
-			AudioSource a = (AudioSource)src;
-			clip = a.clip;
-			loop = a.loop;
-			mute = a.mute;
-			playOnAwake = a.playOnAwake;
-			m_Volume = a.m_Volume;
 		}
 	}
 }

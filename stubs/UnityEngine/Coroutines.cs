@@ -1,5 +1,5 @@
-// Stand-in for Unity 4's coroutines (Coroutine, YieldInstruction, WaitForSeconds,
-// WaitForFixedUpdate): IEnumerators stepped by the player loop.
+// Stand-in for Unity 4's coroutines (Coroutine, YieldInstruction, WaitForFixedUpdate): IEnumerators
+// stepped by the player loop.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -8,17 +8,11 @@ namespace UnityEngine
 {
 	public class YieldInstruction { }
 
-	public sealed class WaitForSeconds : YieldInstruction
-	{
-		internal readonly float m_Seconds;
-		public WaitForSeconds(float seconds) { m_Seconds = seconds; }
-	}
-
 	public sealed class WaitForFixedUpdate : YieldInstruction { }
 
 	public sealed class Coroutine : YieldInstruction
 	{
-		internal enum Wait { Frame, Seconds, Fixed, Child, Download }
+		internal enum Wait { Frame, Fixed, Child }
 
 		static readonly List<Coroutine> s_Running = new List<Coroutine>();
 		static int s_Pass;
@@ -28,7 +22,6 @@ namespace UnityEngine
 		bool m_Done;
 		Wait m_Wait;
 		int m_YieldFrame, m_YieldPass;
-		double m_ResumeTime;
 		object m_WaitOn;
 		Coroutine m_Parent;
 
@@ -75,12 +68,8 @@ namespace UnityEngine
 					ready = c.m_Wait == Wait.Fixed;
 				else if (c.m_YieldFrame >= Time.frameCount)
 					ready = false;
-				else if (c.m_Wait == Wait.Frame)
-					ready = true;
-				else if (c.m_Wait == Wait.Seconds)
-					ready = Time.time >= c.m_ResumeTime - 1E-5;
 				else
-					ready = c.m_Wait == Wait.Download && ((WWW)c.m_WaitOn).isDone;
+					ready = c.m_Wait == Wait.Frame;
 				if (ready)
 					c.Step();
 			}
@@ -112,8 +101,6 @@ namespace UnityEngine
 				m_YieldFrame = Time.frameCount;
 				m_YieldPass = s_Pass;
 				m_WaitOn = y;
-				if (y is IEnumerator)
-					m_WaitOn = y = Start(m_Owner, (IEnumerator)y);
 				if (y is Coroutine)
 				{
 					Coroutine child = (Coroutine)y;
@@ -122,15 +109,8 @@ namespace UnityEngine
 					child.m_Parent = this;
 					m_Wait = Wait.Child;
 				}
-				else if (y is WaitForSeconds)
-				{
-					m_Wait = Wait.Seconds;
-					m_ResumeTime = Time.time + ((WaitForSeconds)y).m_Seconds;
-				}
 				else if (y is WaitForFixedUpdate)
 					m_Wait = Wait.Fixed;
-				else if (y is WWW)
-					m_Wait = Wait.Download;
 				else
 					m_Wait = Wait.Frame;
 				return;

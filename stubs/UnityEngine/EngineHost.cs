@@ -78,7 +78,6 @@ namespace UnityEngine
 			BrowserPage.Calls.Clear();
 			PlayerPrefs.Drop();
 			Resources.Clear();
-			Application.loadedLevel = -1;
 			Application.loadedLevelName = "";
 		}
 
@@ -105,7 +104,7 @@ namespace UnityEngine
 					Time.EndFixedStep();
 				}
 				foreach (GameObject go in InputHost.BeginFrame())
-					if (go.activeInHierarchy && HasEnabledCollider(go))
+					if (go.activeInHierarchy && go.GetComponent<Collider>() != null)
 						go.SendMessage("OnMouseUpAsButton", SendMessageOptions.DontRequireReceiver);
 				RunStarts();
 				Call("Update");
@@ -123,14 +122,6 @@ namespace UnityEngine
 			}
 			if (s_PendingLoad != null)
 				LoadPending();
-		}
-
-		static bool HasEnabledCollider(GameObject go)
-		{
-			foreach (Collider c in go.GetComponents<Collider>())
-				if (c.enabled)
-					return true;
-			return false;
 		}
 
 		static void RunStarts()
@@ -364,14 +355,6 @@ namespace UnityEngine
 				LoadPending();
 		}
 
-		internal static void LoadLevel(int index)
-		{
-			if (index >= 0 && index < s_SceneNames.Count)
-				LoadLevel(s_SceneNames[index]);
-			else
-				Debug.LogError("Level " + index + " couldn't be loaded because it has not been added to the build settings.");
-		}
-
 		static void LoadPending()
 		{
 			s_Loading = true;
@@ -383,9 +366,8 @@ namespace UnityEngine
 					s_PendingLoad = null;
 					int index = s_SceneNames.IndexOf(name);
 					foreach (GameObject go in s_Objects.ToArray())
-						if (!go.m_Destroyed && (object)go.m_Transform.m_Parent == null && go.InScene && !go.m_DontDestroyOnLoad)
+						if (!go.m_Destroyed && (object)go.m_Transform.m_Parent == null && !go.m_IsPrefab && !go.m_DontDestroyOnLoad)
 							DestroyNow(go);
-					Application.loadedLevel = index;
 					Application.loadedLevelName = name;
 					BeginDefer();
 					try

@@ -17,8 +17,6 @@ namespace UnityEngine
 		public string tag = "Untagged";
 		public int layer;
 
-		public GameObject() : this("New Game Object") { }
-
 		public GameObject(string name)
 		{
 			this.name = name;
@@ -44,12 +42,6 @@ namespace UnityEngine
 				Transform p = m_Transform.m_Parent;
 				return (object)p == null || p.m_GameObject.activeInHierarchy;
 			}
-		}
-
-		/// <summary>Not part of a prefab template (EngineHost.Prefab) and not destroyed.</summary>
-		internal bool InScene
-		{
-			get { return !m_Destroyed && !m_Transform.root.m_GameObject.m_IsPrefab; }
 		}
 
 		/// <summary>Gets the engine's messages: active in hierarchy, in the scene, not being destroyed.</summary>

@@ -5,7 +5,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
-using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
@@ -62,43 +61,35 @@ namespace UnityEngine
 			return go;
 		}
 
-		/// <summary>Copies the fields Unity serialises (public or [SerializeField], of a serialisable type).</summary>
+		/// <summary>Copies the fields Unity serialises (public, of a serialisable type).</summary>
 		internal static void CopySerializedFields(object src, object dst, Dictionary<Object, Object> map)
 		{
-			CopyFields(src, dst, src.GetType(), map, 0);
+			CopyFields(src, dst, src.GetType(), map);
 		}
 
-		static void CopyFields(object src, object dst, Type type, Dictionary<Object, Object> map, int depth)
+		static void CopyFields(object src, object dst, Type type, Dictionary<Object, Object> map)
 		{
 			for (Type t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(object) && t != typeof(ValueType); t = t.BaseType)
 				foreach (FieldInfo f in t.GetFields(Fields))
 					if (IsSerialized(f))
-						f.SetValue(dst, CloneValue(f.GetValue(src), f.FieldType, map, depth));
+						f.SetValue(dst, CloneValue(f.GetValue(src), f.FieldType, map));
 		}
 
 		static bool IsSerialized(FieldInfo f)
 		{
-			return !f.IsInitOnly && !f.IsLiteral && !f.IsDefined(typeof(NonSerializedAttribute), false)
-				&& (f.IsPublic || f.IsDefined(typeof(SerializeField), false))
-				&& IsSerializableType(f.FieldType);
+			return !f.IsInitOnly && !f.IsLiteral && f.IsPublic && IsSerializableType(f.FieldType);
 		}
 
 		static bool IsSerializableType(Type t)
 		{
 			if (t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t))
 				return true;
-			if (t.IsArray)
-				return t.GetArrayRank() == 1 && !t.GetElementType().IsArray && IsSerializableType(t.GetElementType());
 			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
 				return IsSerializableType(t.GetGenericArguments()[0]);
-			if (t.IsValueType && t.Namespace == "UnityEngine")
-				return true;
-			if (t.IsGenericType || t.IsAbstract || t.IsInterface || (t.Namespace != null && t.Namespace.StartsWith("System")))
-				return false;
-			return t.IsDefined(typeof(SerializableAttribute), false);
+			return t.IsValueType && t.Namespace == "UnityEngine";
 		}
 
-		static object CloneValue(object v, Type t, Dictionary<Object, Object> map, int depth)
+		static object CloneValue(object v, Type t, Dictionary<Object, Object> map)
 		{
 			if (v == null)
 				return null;
@@ -107,28 +98,14 @@ namespace UnityEngine
 				Object mapped;
 				return map.TryGetValue((Object)v, out mapped) ? mapped : v;
 			}
-			if (t.IsPrimitive || t.IsEnum || v is string || (t.IsValueType && t.Namespace == "UnityEngine"))
-				return v;
-			if (v is Array)
-			{
-				Array a = (Array)v, copy = Array.CreateInstance(t.GetElementType(), a.Length);
-				for (int i = 0; i < a.Length; i++)
-					copy.SetValue(CloneValue(a.GetValue(i), t.GetElementType(), map, depth), i);
-				return copy;
-			}
 			if (v is IList)
 			{
 				IList list = (IList)Activator.CreateInstance(t);
 				foreach (object item in (IList)v)
-					list.Add(CloneValue(item, t.GetGenericArguments()[0], map, depth));
+					list.Add(CloneValue(item, t.GetGenericArguments()[0], map));
 				return list;
 			}
-			// a [Serializable] class or struct: copied by value, as Unity does (to a depth of 7)
-			if (depth >= 7)
-				return t.IsValueType ? Activator.CreateInstance(t) : null;
-			object obj = t.IsValueType || t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null ? Activator.CreateInstance(t, true) : RuntimeHelpers.GetUninitializedObject(t);
-			CopyFields(v, obj, t, map, depth + 1);
-			return obj;
+			return v;
 		}
 	}
 }

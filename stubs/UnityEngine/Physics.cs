@@ -8,7 +8,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
+	public enum ForceMode { Force = 0, VelocityChange = 2 }
 
 	public struct RaycastHit
 	{
@@ -20,21 +20,13 @@ namespace UnityEngine
 
 	public struct LayerMask
 	{
-		public int value;
-
-		public static implicit operator int(LayerMask mask) { return mask.value; }
-		public static implicit operator LayerMask(int value) { return new LayerMask { value = value }; }
-
 		/// <summary>The layer's index in EngineHost.Layers, or -1.</summary>
 		public static int NameToLayer(string layerName) { return Array.IndexOf(EngineHost.Layers, layerName); }
 	}
 
 	public class Collider : Component
 	{
-		bool m_Enabled = true;
 		public bool isTrigger;
-
-		public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
 
 		/// <summary>World-space axis-aligned box around the collider.</summary>
 		public Bounds bounds { get { return Bounds.FromPoints(WorldExtremes()); } }
@@ -51,7 +43,6 @@ namespace UnityEngine
 
 		internal override void CopyFrom(Component src, Dictionary<Object, Object> map)
 		{
-			m_Enabled = ((Collider)src).m_Enabled;
 			isTrigger = ((Collider)src).isTrigger;
 		}
 
@@ -72,10 +63,9 @@ namespace UnityEngine
 
 	public class SphereCollider : Collider
 	{
-		public Vector3 center;
 		public float radius = 0.5f;
 
-		Vector3 WorldCenter { get { return transform.TransformPoint(center); } }
+		Vector3 WorldCenter { get { return transform.position; } }
 
 		float WorldRadius
 		{
@@ -102,14 +92,12 @@ namespace UnityEngine
 		internal override void CopyFrom(Component src, Dictionary<Object, Object> map)
 		{
 			base.CopyFrom(src, map);
-			center = ((SphereCollider)src).center;
 			radius = ((SphereCollider)src).radius;
 		}
 	}
 
 	public class BoxCollider : Collider
 	{
-		public Vector3 center;
 		public Vector3 size = Vector3.one;
 
 		internal override Vector3[] WorldExtremes()
@@ -118,7 +106,7 @@ namespace UnityEngine
 			for (int i = 0; i < 8; i++)
 			{
 				Vector3 h = new Vector3((i & 1) == 0 ? -0.5f : 0.5f, (i & 2) == 0 ? -0.5f : 0.5f, (i & 4) == 0 ? -0.5f : 0.5f);
-				corners[i] = transform.TransformPoint(center + Vector3.Scale(h, size));
+				corners[i] = transform.TransformPoint(Vector3.Scale(h, size));
 			}
 			return corners;
 		}
@@ -127,7 +115,7 @@ namespace UnityEngine
 		internal override bool Intersect(Vector3 origin, Vector3 dir, out float t, out Vector3 normal)
 		{
 			Transform tr = transform;
-			Vector3 o = tr.InverseTransformPoint(origin) - center;
+			Vector3 o = tr.InverseTransformPoint(origin);
 			Vector3 d = tr.InverseTransformPoint(origin + dir) - tr.InverseTransformPoint(origin);
 			float tNear = float.NegativeInfinity, tFar = float.PositiveInfinity;
 			int axis = 0;
@@ -171,28 +159,22 @@ namespace UnityEngine
 		internal override void CopyFrom(Component src, Dictionary<Object, Object> map)
 		{
 			base.CopyFrom(src, map);
-			center = ((BoxCollider)src).center;
 			size = ((BoxCollider)src).size;
 		}
 	}
 
 	public class CapsuleCollider : Collider
 	{
-		public Vector3 center;
 		public float radius = 0.5f;
 		public float height = 2f;
-		/// <summary>The axis: 0 X, 1 Y, 2 Z.</summary>
-		public int direction = 1;
 
 		/// <summary>World segment ends and radius (Unity: radius scales with the larger other axis).</summary>
 		void World(out Vector3 a, out Vector3 b, out float r)
 		{
 			Vector3 s = transform.lossyScale;
-			Vector3 axis = direction == 0 ? Vector3.right : direction == 2 ? Vector3.forward : Vector3.up;
-			float along = direction == 0 ? Math.Abs(s.x) : direction == 2 ? Math.Abs(s.z) : Math.Abs(s.y);
-			r = radius * (direction == 0 ? MaxAbs(s.y, s.z) : direction == 2 ? MaxAbs(s.x, s.y) : MaxAbs(s.x, s.z));
-			float half = Math.Max(height * along * 0.5f - r, 0f);
-			Vector3 c = transform.TransformPoint(center), w = transform.rotation * axis;
+			r = radius * MaxAbs(s.x, s.z);
+			float half = Math.Max(height * Math.Abs(s.y) * 0.5f - r, 0f);
+			Vector3 c = transform.position, w = transform.up;
 			a = c - w * half;
 			b = c + w * half;
 		}
@@ -251,18 +233,14 @@ namespace UnityEngine
 		{
 			base.CopyFrom(src, map);
 			CapsuleCollider c = (CapsuleCollider)src;
-			center = c.center;
 			radius = c.radius;
 			height = c.height;
-			direction = c.direction;
 		}
 	}
 
 	public class Rigidbody : Component
 	{
 		public bool isKinematic;
-		public bool useGravity = true;
-		public float mass = 1f;
 		public Vector3 velocity;
 		Vector3 m_Force;
 
@@ -275,10 +253,8 @@ namespace UnityEngine
 				return;
 			if (mode == ForceMode.VelocityChange)
 				velocity += force;
-			else if (mode == ForceMode.Impulse)
-				velocity += force / mass;
 			else
-				m_Force += mode == ForceMode.Force ? force / mass : force;
+				m_Force += force;
 		}
 
 		internal void Integrate(float dt)
@@ -290,8 +266,7 @@ namespace UnityEngine
 			}
 			velocity += m_Force * dt;
 			m_Force = Vector3.zero;
-			if (useGravity)
-				velocity += Physics.gravity * dt;
+			velocity += Physics.gravity * dt;
 			Vector3 step = velocity * dt;
 			// The one contact kept: a falling body comes to rest on the first solid static collider below.
 			if (step.y < 0f)
@@ -313,8 +288,6 @@ namespace UnityEngine
 		{
 			Rigidbody r = (Rigidbody)src;
 			isKinematic = r.isKinematic;
-			useGravity = r.useGravity;
-			mass = r.mass;
 			velocity = r.velocity;
 		}
 	}
@@ -330,8 +303,6 @@ namespace UnityEngine
 
 		public static RaycastHit[] RaycastAll(Ray ray) { return RaycastAll(ray.origin, ray.direction, float.PositiveInfinity, DefaultRaycastLayers); }
 
-		public static RaycastHit[] RaycastAll(Ray ray, float distance) { return RaycastAll(ray.origin, ray.direction, distance, DefaultRaycastLayers); }
-
 		/// <summary>Every enabled collider of an active in-scene object hit within distance (triggers
 		/// included, as Unity 4); objects on "Ignore Raycast" are never hit.</summary>
 		public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float distance, int layerMask)
@@ -345,7 +316,7 @@ namespace UnityEngine
 				float t;
 				Vector3 n;
 				int layerBit = 1 << c.gameObject.layer;
-				if (c.enabled && (layerMask & layerBit) != 0 && (layerBit & IgnoreRaycastLayer) == 0 && c.Intersect(origin, dir, out t, out n) && t <= distance)
+				if ((layerMask & layerBit) != 0 && (layerBit & IgnoreRaycastLayer) == 0 && c.Intersect(origin, dir, out t, out n) && t <= distance)
 					hits.Add(new RaycastHit { point = origin + dir * t, normal = n, distance = t, collider = c });
 			}
 			return hits.ToArray();
@@ -356,7 +327,7 @@ namespace UnityEngine
 		{
 			foreach (Rigidbody rb in EngineHost.LiveComponents<Rigidbody>())
 				rb.Integrate(dt);
-			List<Collider> colliders = EngineHost.LiveComponents<Collider>().FindAll(c => c.enabled);
+			List<Collider> colliders = EngineHost.LiveComponents<Collider>();
 			Bounds[] bounds = colliders.ConvertAll(c => c.bounds).ToArray();
 			HashSet<long> overlaps = new HashSet<long>();
 			List<KeyValuePair<Collider, Collider>> entered = new List<KeyValuePair<Collider, Collider>>();

@@ -3,13 +3,11 @@ namespace UnityEngine
 {
 	public static class Random
 	{
-		static int s_Seed;
 		static System.Random s_Random = new System.Random(0);
 
 		public static int seed
 		{
-			get { return s_Seed; }
-			set { s_Seed = value; s_Random = new System.Random(value); }
+			set { s_Random = new System.Random(value); }
 		}
 
 		/// <summary>Between min and max, both included.</summary>

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+	public enum TextureFormat { ARGB32 = 5 }
 
 	public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
 
@@ -29,18 +29,13 @@ namespace UnityEngine
 
 	public sealed class Texture2D : Texture
 	{
-		public TextureFormat format { get; private set; }
-		public bool mipmap { get; private set; }
-
-		public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
-
-		public Texture2D(int width, int height, TextureFormat format, bool mipmap)
+		public Texture2D(int width, int height)
 		{
 			this.width = width;
 			this.height = height;
-			this.format = format;
-			this.mipmap = mipmap;
 		}
+
+		public Texture2D(int width, int height, TextureFormat format, bool mipmap) : this(width, height) { }
 
 		/// <summary>Takes the size of PNG (IHDR) or JPEG (SOF0/SOF2) data; false for other bytes.</summary>
 		public bool LoadImage(byte[] data)
@@ -114,22 +109,18 @@ namespace UnityEngine
 		}
 	}
 
-	/// <summary>A sprite: a placeholder holding its texture, area and pivot.</summary>
+	/// <summary>A sprite: a placeholder; nothing is drawn.</summary>
 	public sealed class Sprite : Object
 	{
-		public Texture2D texture { get; private set; }
-		public Rect rect { get; private set; }
-
 		Sprite() { }
 
-		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return new Sprite { texture = texture, rect = rect }; }
+		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return new Sprite(); }
 	}
 
 	public sealed class Material : Object
 	{
 		readonly Dictionary<string, Texture> m_Textures = new Dictionary<string, Texture>();
 		readonly Dictionary<string, Vector4> m_Vectors = new Dictionary<string, Vector4>();
-		public Color color = Color.white;
 
 		/// <summary>Unity 4's constructor from shader source; the text is kept as the shader name.</summary>
 		public Material(string contents) { name = contents; }
@@ -137,7 +128,6 @@ namespace UnityEngine
 		public Material(Material source)
 		{
 			name = source.name;
-			color = source.color;
 			foreach (KeyValuePair<string, Texture> p in source.m_Textures)
 				m_Textures[p.Key] = p.Value;
 			foreach (KeyValuePair<string, Vector4> p in source.m_Vectors)
@@ -175,7 +165,6 @@ namespace UnityEngine
 				}
 				return m_Material;
 			}
-			set { m_Material = value; m_Instanced = true; }
 		}
 
 		internal override void CopyFrom(Component src, Dictionary<Object, Object> map)
@@ -206,34 +195,14 @@ namespace UnityEngine
 		}
 	}
 
-	public sealed class Light : Behaviour
-	{
-		public Color color = Color.white;
-		public float intensity = 1f;
-
-		internal override void CopyFrom(Component src, Dictionary<Object, Object> map)
-		{
-			base.CopyFrom(src, map);
-			color = ((Light)src).color;
-			intensity = ((Light)src).intensity;
-		}
-	}
+	public sealed class Light : Behaviour { }
 
 	public sealed class Camera : Behaviour
 	{
 		public float fieldOfView = 60f;
-		public float nearClipPlane = 0.3f;
-		public float farClipPlane = 1000f;
 		public int cullingMask = -1;
-		public float depth;
 
 		public float aspect { get { return (float)Screen.width / Screen.height; } }
-
-		/// <summary>The enabled camera tagged "MainCamera" on an active object.</summary>
-		public static Camera main
-		{
-			get { return EngineHost.LiveComponents<Camera>().Find(c => c.enabled && c.CompareTag("MainCamera")); }
-		}
 
 		/// <summary>The camera being rendered: the last enabled camera on an active object, or null.</summary>
 		public static Camera current
@@ -254,17 +223,6 @@ namespace UnityEngine
 			float halfH = Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad), z = position.z;
 			Vector3 local = new Vector3((position.x - 0.5f) * 2f * halfH * aspect * z, (position.y - 0.5f) * 2f * halfH * z, z);
 			return transform.position + transform.rotation * local;
-		}
-
-		internal override void CopyFrom(Component src, Dictionary<Object, Object> map)
-		{
-			base.CopyFrom(src, map);
-			Camera c = (Camera)src;
-			fieldOfView = c.fieldOfView;
-			nearClipPlane = c.nearClipPlane;
-			farClipPlane = c.farClipPlane;
-			cullingMask = c.cullingMask;
-			depth = c.depth;
 		}
 	}
 }

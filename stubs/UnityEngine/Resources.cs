@@ -1,5 +1,5 @@
 // Stand-in for Unity 4's UnityEngine.Resources and TextAsset: assets read from the Resources folder
-// beside the program (<path>.wav → AudioClip, <path>.txt or .bytes → TextAsset).
+// beside the program (<path>.wav → AudioClip, <path>.txt → TextAsset).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -11,12 +11,9 @@ namespace UnityEngine
 	{
 		readonly byte[] m_Bytes;
 
-		public TextAsset(string text) : this(Encoding.UTF8.GetBytes(text ?? "")) { }
-
 		internal TextAsset(byte[] bytes) { m_Bytes = bytes; }
 
 		public string text { get { return Encoding.UTF8.GetString(m_Bytes); } }
-		public byte[] bytes { get { return m_Bytes; } }
 		public override string ToString() { return text; }
 	}
 
@@ -36,16 +33,12 @@ namespace UnityEngine
 				asset = AudioClip.FromWav(name, File.ReadAllBytes(file + ".wav"));
 			else if (File.Exists(file + ".txt"))
 				asset = new TextAsset(File.ReadAllBytes(file + ".txt"));
-			else if (File.Exists(file + ".bytes"))
-				asset = new TextAsset(File.ReadAllBytes(file + ".bytes"));
 			if ((object)asset == null)
 				return null;
 			asset.name = name;
 			s_Loaded[path] = asset;
 			return asset;
 		}
-
-		public static T Load<T>(string path) where T : Object { return Load(path) as T; }
 
 		internal static void Clear() { s_Loaded.Clear(); }
 	}

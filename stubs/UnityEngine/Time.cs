@@ -8,10 +8,8 @@ namespace UnityEngine
 		static float s_DeltaTime;
 		static bool s_InFixedStep;
 
-		public static float timeScale = 1f;
 		public static float fixedDeltaTime = 0.02f;
 
-		public static float time { get { return (float)(s_InFixedStep ? s_FixedTime : s_Time); } }
 		public static float deltaTime { get { return s_InFixedStep ? fixedDeltaTime : s_DeltaTime; } }
 		public static float realtimeSinceStartup { get { return (float)s_RealTime; } }
 		public static int frameCount { get; private set; }
@@ -20,7 +18,7 @@ namespace UnityEngine
 		{
 			frameCount++;
 			s_RealTime += frameLength;
-			s_DeltaTime = frameLength * timeScale;
+			s_DeltaTime = frameLength;
 			s_Time += s_DeltaTime;
 		}
 
@@ -42,7 +40,6 @@ namespace UnityEngine
 			s_DeltaTime = 0f;
 			s_InFixedStep = false;
 			frameCount = 0;
-			timeScale = 1f;
 			fixedDeltaTime = 0.02f;
 		}
 	}
