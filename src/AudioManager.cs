@@ -248,7 +248,9 @@ public class AudioManager : MonoBehaviour
 	
 	public virtual void PlaySoundWithFade(string strSoundName, float fFadeTime)
 	{
-		m_kDelayedSoundsList.Add(PlaySoundInternal(strSoundName, 1.0f, false, false, 0, false));
+		AudioSource source = PlaySoundInternal(strSoundName, 1.0f, false, false, 0, false);
+		if(source != null)
+			m_kDelayedSoundsList.Add(source);
 	}
 	
 	// Plays a sound with a delay (in seconds)
@@ -341,6 +343,8 @@ public class AudioManager : MonoBehaviour
         if (source == null)
             return null;
 		
+		// A reused source no longer plays the sound that was fading on it.
+		m_kDelayedSoundsList.Remove(source);
         source.volume       = fVolume;
         source.loop         = bLooping;
         source.clip         = GetSoundClip(strSoundName);
@@ -466,6 +470,14 @@ public class AudioManager : MonoBehaviour
 		else
 		{
 			PauseSources();
+		}
+
+		if(!MusicControl)
+		{
+			if(AudioEnabled)
+				EnableMusic();
+			else
+				DisableMusic();
 		}
 	}
 	

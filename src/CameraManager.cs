@@ -1,11 +1,7 @@
 using UnityEngine;
 
 public class CameraManager: MonoBehaviour {
-	/// <summary>
-	/// follow is set to 2, the same value as aim, and endShot continues from there, so endShot is
-	/// 3. A state of 2 reads back as whichever of aim and follow the cast resolves to.
-	/// </summary>
-	public enum CamStates {idle, wait, aim, follow = 2, endShot, happy, slideshow, boss};
+	public enum CamStates {idle, wait, aim, follow, endShot, happy, slideshow, boss};
 	protected FiniteStateMachine camFsm  = null;
 	public CamStates CamState{
 		// Reads the state from the FiniteStateMachine on the same GameObject, so that component

@@ -95,6 +95,11 @@ public class DepthOfFieldController : MonoBehaviour {
 				{
 					effectValue = effectEndValue;
 					effectEndTime = -1;
+					if (effectValue <= 0)
+					{
+						 effectInTransition = false;
+						 depthOfField.enabled = false;
+					}
 				}
 				depthOfField.strength = effectValue;
 			}

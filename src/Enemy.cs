@@ -623,11 +623,12 @@ public class Enemy : FiniteStateMachine
 				//skip penetrating objects
 				if(gameManager.IsPenetratingObj(rayHit.collider.gameObject)) continue;
 				
-				// Only the nearest non-penetrating hit decides the result. HUMAN hits set oop but
-				// do not shorten hitDistance, so bodies behind them can still decide.
+				// Only the nearest non-penetrating hit decides the result. HUMAN hits set oop only
+				// while no other hit is known and do not shorten hitDistance, so bodies behind them
+				// still decide, in whatever order the hits come.
 				if(rayHit.distance < hitDistance || hitDistance < 0)
 				{
-					oop = true;
+					if(hitDistance < 0) oop = true;
 
 					if(rayHit.collider.gameObject.CompareTag("HUMAN")) continue;
 	
@@ -1139,6 +1140,7 @@ public class Enemy : FiniteStateMachine
 		// Puts the enemy back where it was before prediction, undoing both the dt shift and any
 		// drift from OnPredictionExec.
 		this.transform.position = posBeforePrediction;
+		prevPos = transform.position;
 		predictionDt = -1;
 		
 		if(IsBoss)

@@ -366,6 +366,7 @@ public class EnemyAnimatorController : MonoBehaviour {
 					if (!hit.transform.IsChildOf(transform))
 						positionOffset.y = Mathf.Max(positionOffset.y, hit.point.y);
 				}
+				transform.position = positionOffset;
 				
 				// Now modify the root rotation so that the spine will pass the correct direction
 				Vector3 ragdolledDirection = ragdolledHeadPosition - ragdolledFeetPosition;

@@ -31,15 +31,14 @@ public class Fader : MonoBehaviour {
 	
 	public void PauseFade()
 	{
-		fadeStartTime = Time.realtimeSinceStartup;
-		fadeStartValue = fadeValue;
-		fadeEndValue = 1.0f;
-		fadeEndTime = fadeStartTime;
+		timeWhenPaused = Time.realtimeSinceStartup;
+		isPaused = true;
 		fadeGo.SetActive(false);
 	}
 	public void ResumeFade()
 	{
 		float pausedTime = Time.realtimeSinceStartup - timeWhenPaused;
+		fadeStartTime += pausedTime;
 		fadeEndTime += pausedTime;
 		isPaused = false;
 		fadeGo.SetActive(true);
@@ -47,7 +46,7 @@ public class Fader : MonoBehaviour {
 
 	public bool IsFading()
 	{
-		return !isPaused;
+		return !isPaused && fadeEndTime > 0;
 	}
 	// 0 = Screen alpha clear
 	// 1 = alpha opaque

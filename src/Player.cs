@@ -517,9 +517,8 @@ public class Player : MonoBehaviour
 		if (gameManager.gameHUD != null)
 		{
 			gameManager.gameHUD.ReloadBullets();
+			gameManager.gameHUD.ReloadText.gameObject.SetActive(false);
 		}
-
-		gameManager.gameHUD.ReloadText.gameObject.SetActive(false);
 	}
 
 	public void Reload(bool forced)

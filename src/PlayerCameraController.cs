@@ -191,6 +191,7 @@ public class PlayerCameraController : FiniteStateMachine
 		delta = DALTETECEasing.EaseOutCubic(delta, 0f, 1f, 1f);
 
 		weaponGo.transform.localPosition = Vector3.Lerp(weaponPos, weaponPosTo, delta);
+		weaponGo.transform.localRotation = Quaternion.Slerp(weaponRot, weaponRotTo, delta);
 		playerCamera.fieldOfView = Mathf.Lerp(aimFieldOfView, normalFieldOfView, delta);
 		if(finished) {
 			State = (int)States.Normal;
@@ -227,6 +228,7 @@ public class PlayerCameraController : FiniteStateMachine
 		delta = DALTETECEasing.EaseOutCubic(delta, 0f, 1f, 1f);
 
 		weaponGo.transform.localPosition = Vector3.Lerp(weaponPos, weaponPosTo, delta);
+		weaponGo.transform.localRotation = Quaternion.Slerp(weaponRot, weaponRotTo, delta);
 		// The zoom-out is skipped when the camera is already at the normal field of view.
 		if(playerCamera.fieldOfView != normalFieldOfView) {
 			playerCamera.fieldOfView = Mathf.Lerp(aimFieldOfView, normalFieldOfView, delta);
@@ -271,6 +273,7 @@ public class PlayerCameraController : FiniteStateMachine
 		delta = DALTETECEasing.EaseOutCubic(delta, 0f, 1f, 1f);
 
 		weaponGo.transform.localPosition = Vector3.Lerp(weaponPos, weaponPosTo, delta);
+		weaponGo.transform.localRotation = Quaternion.Slerp(weaponRot, weaponRotTo, delta);
 
 		if(finished) {
 			State = (int)States.Normal;
@@ -307,6 +310,7 @@ public class PlayerCameraController : FiniteStateMachine
 		delta = DALTETECEasing.EaseInOutCubic(delta, 0f, 1f, 1f);
 
 		weaponGo.transform.localPosition = Vector3.Lerp(weaponPos, weaponPosTo, delta);
+		weaponGo.transform.localRotation = Quaternion.Slerp(weaponRot, weaponRotTo, delta);
 		playerCamera.fieldOfView = Mathf.Lerp(normalFieldOfView, aimFieldOfView, delta);
 
 		if(finished) {

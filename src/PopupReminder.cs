@@ -8,7 +8,7 @@ public class PopupReminder : MonoBehaviour {
 	public GameObject TextField_Remind;
 	private float m_timer;
 	
-	void Awake()
+	void OnEnable()
 	{
 		m_timer = 1.0f;
 		LocalizationUtils lUtils = GameObject.Find("LanguageSelector").GetComponent<LocalizationUtils>();

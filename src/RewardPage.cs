@@ -348,11 +348,10 @@ public class RewardPage : MonoBehaviour {
 			}
 		}
 		
-		// Stars are overwritten rather than merged, so a worse replay lowers the saved stars for
-		// the stage.
-		PlayerData.stageStars[GameManager.CurrentStage.StageIndex][0] = m_bShowStar1 ? 1 : 0;
-		PlayerData.stageStars[GameManager.CurrentStage.StageIndex][1] = m_bShowStar2 ? 1 : 0;
-		PlayerData.stageStars[GameManager.CurrentStage.StageIndex][2] = m_bShowStar3 ? 1 : 0;
+		// A star earned before stays when a worse replay misses it.
+		PlayerData.stageStars[GameManager.CurrentStage.StageIndex][0] = m_bShowStar1 ? 1 : PlayerData.stageStars[GameManager.CurrentStage.StageIndex][0];
+		PlayerData.stageStars[GameManager.CurrentStage.StageIndex][1] = m_bShowStar2 ? 1 : PlayerData.stageStars[GameManager.CurrentStage.StageIndex][1];
+		PlayerData.stageStars[GameManager.CurrentStage.StageIndex][2] = m_bShowStar3 ? 1 : PlayerData.stageStars[GameManager.CurrentStage.StageIndex][2];
 		PlayerData.lastStage = GameManager.CurrentStage.StageIndex;
 		PlayerData.lastDifficulty = (int)gm.GameDifficulty;
 		

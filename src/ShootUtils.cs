@@ -47,10 +47,7 @@ class ShootUtils
         {
             //line and plane are not parallel
             float d = dist / dot;
-            // d is only a true distance along the line if lineVec is unit length, because it is
-            // scaled by the normalized vector. For example, a length-2 lineVec with dist 4 and dot
-            // 2 gives d = 2 and not the correct 4.
-            Vector3 p = (Vector3.Normalize(lineVec) * d);
+            Vector3 p = (lineVec * d);
             intersection = linePoint + p;
             return true;
         }

@@ -73,7 +73,8 @@ public class AdBannerTests
 	}
 
 	/// <summary>
-	/// The banner's material gets the zone's JPEG, then both trackers are hit once.
+	/// The banner's material gets the zone's JPEG, then both trackers are hit once. With polling on,
+	/// the next image takes the place of the last one, which is freed.
 	/// </summary>
 	[Fact]
 	public void BannerShowsTheJpegAndHitsBothTrackers()
@@ -89,6 +90,12 @@ public class AdBannerTests
 			Assert.Equal(new[] { 468, 60 }, new[] { pTexture.width, pTexture.height });
 			Assert.Equal("1", pServer.LastZoneId);
 			Assert.Equal(new[] { 1, 1, 1, 1 }, new[] { pServer.TagRequests, pServer.ImageRequests, pServer.ImpressionHits, pServer.UserTrackerHits });
+
+			pAds.EnablePolling = true;
+			GameDriver.Do("wait 0.2");
+			Assert.Equal(2, pServer.ImageRequests);
+			Assert.IsType<Texture2D>(pAds.renderer.material.mainTexture);
+			Assert.True(pTexture == null);
 		}
 		finally
 		{

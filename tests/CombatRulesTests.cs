@@ -109,12 +109,22 @@ public class CombatRulesTests
 
 	/// <summary>
 	/// On hard the radar shows a guard only once tagged: held near the scope's centre, in sight of the
-	/// player, for over a second.
+	/// player, for over a second. A body between them does not hide the player, whatever the order of
+	/// the ray's hits.
 	/// </summary>
-	[Fact]
-	public void HardRadarShowsOnlyGuardsTaggedInTheScope()
+	[Theory]
+	[InlineData(false)]
+	[InlineData(true)]
+	public void HardRadarShowsOnlyGuardsTaggedInTheScope(bool bBodyBetween)
 	{
 		Level.Start(2);
+		if (bBodyBetween)
+		{
+			GameObject pBody = new GameObject("Body");
+			pBody.tag = ProjectSettings.TAG_HUMAN;
+			pBody.transform.position = new Vector3(0.0f, 6.85f, 10.0f);
+			pBody.AddComponent<SphereCollider>().radius = 0.5f;
+		}
 		foreach (EnemyRadar pRadar in UnityEngine.Object.FindObjectsOfType<EnemyRadar>())
 		{
 			Assert.False(pRadar.GetComponent<SpriteRenderer>().enabled);

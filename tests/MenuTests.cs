@@ -63,6 +63,40 @@ public class MenuTests
 	}
 
 	/// <summary>
+	/// The sound manager's own calls: a faded sound finds no source in a full pool and is dropped, a
+	/// faded sound that ends leaves its source to an unfaded one, and ToggleAudio takes the music
+	/// along.
+	/// </summary>
+	[Fact]
+	public void FadesAndToggleKeepToTheirSounds()
+	{
+		GameDriver.Start();
+		GameAudioManager pAudio = GameAudioManager.Instance;
+		for (int i = 0; i < pAudio.AUDIO_SOURCES; i++)
+			pAudio.PlaySound("click", 1.0f, true);
+		pAudio.PlaySoundWithFade("splash", 1.0f);
+		GameDriver.Do("wait 0.1");
+		Assert.Empty(GameDriver.Errors());
+
+		pAudio.StopAllSources();
+		pAudio.PlaySoundWithFade("splash", 1.0f);
+		GameDriver.Do("wait 1");
+		pAudio.PlaySound("click");
+		AudioSource pClick = System.Array.Find(Object.FindObjectsOfType<AudioSource>(), s => s.isPlaying && s.clip.name == "click");
+		GameDriver.Do("wait 0.1");
+		Assert.Equal(1.0f, pClick.volume);
+
+		AudioSource pMusic = System.Array.Find(Object.FindObjectsOfType<AudioSource>(), s => s.isPlaying && s.clip.name == "interface");
+		pAudio.ToggleAudio();
+		Assert.False(pAudio.MusicEnabled);
+		Assert.True(pMusic.mute);
+		pAudio.ToggleAudio();
+		Assert.True(pAudio.MusicEnabled);
+		Assert.False(pMusic.mute);
+		Assert.Empty(GameDriver.Errors());
+	}
+
+	/// <summary>
 	/// Help: three pages with arrows, always from page 1, and Back to the page it was opened from.
 	/// </summary>
 	[Fact]

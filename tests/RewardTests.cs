@@ -204,16 +204,22 @@ public class RewardTests
 
 	/// <summary>
 	/// One star always, two with the boss, three also with accuracy and stealth above 80 and no
-	/// alert; the stage slot shows them after Menu and Play.
+	/// alert; the stage slot shows them after Menu and Play. A worse replay keeps the stars saved.
 	/// </summary>
 	[Theory]
 	[InlineData(100, 100f, 0, 3)]
 	[InlineData(80, 100f, 0, 2)]
 	[InlineData(100, 80f, 0, 2)]
 	[InlineData(100, 100f, 1, 2)]
-	public void StarRules(int iAccuracy, float fStealth, int iAlerts, int iStars)
+	[InlineData(80, 100f, 0, 3, 3)]
+	public void StarRules(int iAccuracy, float fStealth, int iAlerts, int iStars, int iSaved = 0)
 	{
-		GameDriver.Start(() => Saved(0));
+		GameDriver.Start(() =>
+		{
+			Saved(0);
+			for (int i = 0; i < iSaved; i++)
+				PlayerPrefs.SetInt("stageStars_0_" + i, 1);
+		});
 		CompleteAtOnce(1000, iAccuracy, fStealth, iAlerts);
 		GameDriver.Do("wait 2", "click RewardPage/NavBar/btMenu");
 		Assert.Equal("StartPage", UI.ActivePageName);

@@ -39,6 +39,7 @@ namespace VALSARIA
         public bool EnablePolling;
         private float _pollTimer;
         private float _pollTime;
+        private Texture2D _adTexture;
 
         public Material AdMaterial;
         public bool EnableMipMaps;
@@ -197,6 +198,10 @@ namespace VALSARIA
 
                     if (AdMaterial != null)
                     {
+                        // The ad texture loaded before is freed; the material's own one is not.
+                        if (_adTexture != null)
+                            Destroy(_adTexture);
+                        _adTexture = newTex;
                         AdMaterial.mainTexture = newTex;
                     }
 
@@ -352,6 +357,7 @@ namespace VALSARIA
                 tag = null;
                 trackingUrl = string.Empty;
                 userTrackerUrl = string.Empty;
+                this.ErrorWasThrown = true;
                 this.ErrorMessage = ex.Message;
                 if (ex.InnerException != null)
                     this.ErrorMessage += "\n" + ex.InnerException.Message;
