@@ -349,9 +349,9 @@ public class RewardPage : MonoBehaviour {
 		}
 		
 		// A star earned before stays when a worse replay misses it.
-		PlayerData.stageStars[GameManager.CurrentStage.StageIndex][0] = m_bShowStar1 ? 1 : PlayerData.stageStars[GameManager.CurrentStage.StageIndex][0];
-		PlayerData.stageStars[GameManager.CurrentStage.StageIndex][1] = m_bShowStar2 ? 1 : PlayerData.stageStars[GameManager.CurrentStage.StageIndex][1];
-		PlayerData.stageStars[GameManager.CurrentStage.StageIndex][2] = m_bShowStar3 ? 1 : PlayerData.stageStars[GameManager.CurrentStage.StageIndex][2];
+		if(m_bShowStar1) PlayerData.stageStars[GameManager.CurrentStage.StageIndex][0] = 1;
+		if(m_bShowStar2) PlayerData.stageStars[GameManager.CurrentStage.StageIndex][1] = 1;
+		if(m_bShowStar3) PlayerData.stageStars[GameManager.CurrentStage.StageIndex][2] = 1;
 		PlayerData.lastStage = GameManager.CurrentStage.StageIndex;
 		PlayerData.lastDifficulty = (int)gm.GameDifficulty;
 		
