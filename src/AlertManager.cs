@@ -77,13 +77,13 @@ public class AlertManager : MonoBehaviour
             return;
         }
 
-        Enemy[] ene = gameManager.Enemies;
+        Enemy[] enemies = gameManager.Enemies;
 
         float now = TimeManager.Instance.MasterSource.TotalTime;
 
-        int num = alertInfoList.Count;
+        int numAlerts = alertInfoList.Count;
         // Walks backwards so RemoveAt does not skip entries.
-        for(int i = num-1; i >= 0; --i)
+        for(int i = numAlerts-1; i >= 0; --i)
         {
             AlertInfo alertInfo = alertInfoList[i];
 
@@ -102,10 +102,10 @@ public class AlertManager : MonoBehaviour
 			}
 			if(incrRayTimer) continue;
 
-            int numEnemies = ene.Length;
+            int numEnemies = enemies.Length;
             for(int j = 0; j < numEnemies; ++j)
             {
-                Enemy kEnemy = ene[j];
+                Enemy kEnemy = enemies[j];
                 if(kEnemy == null) continue;
                 if(kEnemy.IsDead) continue;
 
@@ -144,7 +144,7 @@ public class AlertManager : MonoBehaviour
                         Vector3 kStart = alertInfo.pos + Vector3.up*0.25f;
                         Vector3 kDir = (enemyGo.transform.position + Vector3.up * 0.8f) - kStart;
                         
-                        bool hasToSend = false;
+                        bool bBlocked = false;
                     
                         // Raycast ignores the Ignore Raycast and BulletMiss layers.
                         int layerMask = ~(1 << LayerMask.NameToLayer("Ignore Raycast") | 1 << LayerMask.NameToLayer("BulletMiss"));
@@ -168,7 +168,7 @@ public class AlertManager : MonoBehaviour
                                     {
                                         if(data.EnemyGo == enemyGo)
                                         {
-                                            hasToSend = false;
+                                            bBlocked = false;
                                         }
                                         else if(data.EnemyGo == alertInfo.enemy)
                                         {
@@ -183,7 +183,7 @@ public class AlertManager : MonoBehaviour
                                 {
                                     // A non-HUMAN collider is treated as blocking; a nearer hit on
                                     // the target's own body clears it again.
-                                    hasToSend = true;
+                                    bBlocked = true;
                                 }
         
                                 if(!shadow)
@@ -193,7 +193,7 @@ public class AlertManager : MonoBehaviour
                             }
                         }
         
-                        if(!hasToSend)
+                        if(!bBlocked)
                         {
                             enemyGo.SendMessage("OnAlert", alertInfo, SendMessageOptions.DontRequireReceiver);
                         }

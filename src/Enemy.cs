@@ -416,9 +416,8 @@ public class Enemy : FiniteStateMachine
 	{
 		if(gameManager.GameState != GameManager.GameStates.Playing) return;
 		
-		// State 2 matches ALERT in States. Bodies of alerted guards earn no hide bonus, and
-		// waterHitted pays at most once.
-		if(PrevState != 2 && !waterHitted)
+		// Bodies of alerted guards earn no hide bonus, and waterHitted pays at most once.
+		if(PrevState != (int)States.ALERT && !waterHitted)
 		{
 			int points = GameManager.HIDE_BODY_POINTS * gameManager.ComboCounter;
 			gameManager.CurrentPoints += points;
@@ -504,15 +503,15 @@ public class Enemy : FiniteStateMachine
 
 			Vector3 dir = m_pNextNode.transform.position - this.transform.position;
 
-			Vector3 temp = dir;
-			temp.y = 0;
-			temp.Normalize();
+			Vector3 flatDir = dir;
+			flatDir.y = 0;
+			flatDir.Normalize();
 
 			dir.Normalize();
 			// Yaw is taken from the flat direction with the sign taken from the cross product,
 			// giving a signed angle in [-180,180].
-			float angleBetweenVectors = Vector3.Angle(Vector3.forward, temp);
-			if(Vector3.Cross(Vector3.forward,temp).y < 0){
+			float angleBetweenVectors = Vector3.Angle(Vector3.forward, flatDir);
+			if(Vector3.Cross(Vector3.forward,flatDir).y < 0){
 				angleBetweenVectors =  -angleBetweenVectors;
 			}
 			Quaternion rotation =  Quaternion.AngleAxis(angleBetweenVectors,  Vector3.up);
@@ -536,13 +535,13 @@ public class Enemy : FiniteStateMachine
 		{
 			Vector3 dir = SuspiciousPos - this.transform.position;
 			
-			Vector3 temp = dir;
-			temp.y = 0;
-			temp.Normalize();
+			Vector3 flatDir = dir;
+			flatDir.y = 0;
+			flatDir.Normalize();
 
 			dir.Normalize();
-			float angleBetweenVectors = Vector3.Angle(Vector3.forward, temp);
-			if(Vector3.Cross(Vector3.forward,temp).y < 0){
+			float angleBetweenVectors = Vector3.Angle(Vector3.forward, flatDir);
+			if(Vector3.Cross(Vector3.forward,flatDir).y < 0){
 				angleBetweenVectors =  -angleBetweenVectors;
 			}
 			Quaternion rotation =  Quaternion.AngleAxis(angleBetweenVectors,  Vector3.up);
@@ -551,13 +550,13 @@ public class Enemy : FiniteStateMachine
 		}else if(State == (int)States.ALERT && !IsDead && m_pHidingNode != null)
 		{
 			Vector3 dir = m_pHidingNode.GetNodeTransform().forward;
-			Vector3 temp = dir;
-			temp.y = 0;
-			temp.Normalize();
+			Vector3 flatDir = dir;
+			flatDir.y = 0;
+			flatDir.Normalize();
 
 			dir.Normalize();
-			float angleBetweenVectors = Vector3.Angle(Vector3.forward, temp);
-			if(Vector3.Cross(Vector3.forward,temp).y < 0){
+			float angleBetweenVectors = Vector3.Angle(Vector3.forward, flatDir);
+			if(Vector3.Cross(Vector3.forward,flatDir).y < 0){
 				angleBetweenVectors =  -angleBetweenVectors;
 			}
 			Quaternion rotation =  Quaternion.AngleAxis(angleBetweenVectors,  Vector3.up);
@@ -602,7 +601,7 @@ public class Enemy : FiniteStateMachine
 		{
 			underVisualTick = time;
 		
-			bool oop = false;
+			bool bOccluded = false;
 			
 			Vector3  rayStart = headTransform.position;
 	        Vector3  rayEnd = gameManager.thePlayer.transform.position;
@@ -623,22 +622,22 @@ public class Enemy : FiniteStateMachine
 				//skip penetrating objects
 				if(gameManager.IsPenetratingObj(rayHit.collider.gameObject)) continue;
 				
-				// Only the nearest non-penetrating hit decides the result. HUMAN hits set oop only
+				// Only the nearest non-penetrating hit decides the result. HUMAN hits set bOccluded only
 				// while no other hit is known and do not shorten hitDistance, so bodies behind them
 				// still decide, in whatever order the hits come.
 				if(rayHit.distance < hitDistance || hitDistance < 0)
 				{
-					if(hitDistance < 0) oop = true;
+					if(hitDistance < 0) bOccluded = true;
 
 					if(rayHit.collider.gameObject.CompareTag("HUMAN")) continue;
 	
 					hitDistance = rayHit.distance;
 	
-					oop = !rayHit.collider.gameObject.CompareTag("Player");
+					bOccluded = !rayHit.collider.gameObject.CompareTag("Player");
 				}
 			}
 			
-			if(!oop)
+			if(!bOccluded)
 			{
 				// Tagging needs continuous sightings: each gap must be under 1 s, and more than 1
 				// s must pass since the streak began.
@@ -1043,7 +1042,7 @@ public class Enemy : FiniteStateMachine
     void OnDeadExec(FiniteStateMachine.FSMObject pSelf, float fTime)
     {
 		// A dead body re-alerts neighbours every 3 s.
-		if(TimeManager.Instance.MasterSource.TotalTime - m_fDeadTimer > 3.0f )
+		if(TimeManager.Instance.MasterSource.TotalTime - m_fDeadTimer > DEAD_NOTICE_TIMEOUT )
 		{
 			NotifyNearEnemies();
 			m_fDeadTimer = TimeManager.Instance.MasterSource.TotalTime;

@@ -138,7 +138,7 @@ public class EnemyAnimatorController : MonoBehaviour {
 		anim = GetComponent<Animator>();
 		
 		hitTime = -1.0f;
-		// Not read in the shown code; OnHit overwrites it with 0.35 or 0.05.
+		// Never read; OnHit overwrites it with 0.35 or 0.05.
 		ragdollTime = 0.75f;
 		impactTime = -1.0f;
 		animatorSpeed = 1.0f;

@@ -93,7 +93,7 @@ public class EnemyRadar : MonoBehaviour {
 			hidden = true;
 		} else if(enemy.GetHeadTransform() == null) {
 			hidden = true;
-		} else if(playerCameraController_.State == -1) {
+		} else if(playerCameraController_.State == (int)PlayerCameraController.States.VoidState) {
 			hidden = true;
 		}
 		
@@ -143,14 +143,12 @@ public class EnemyRadar : MonoBehaviour {
 				float r        = 0.135f;
 				
 				Vector3 newpos = viewportPoint - center;
-				// Despite the name this is the plain distance in viewport units, which is what the
-				// radius test needs.
-				float sqrMag   = newpos.magnitude;
+				float distToCenter = newpos.magnitude;
 				
 				// Icons farther than 0.135 viewport units from the center are pulled back onto
 				// that circle at the same depth.
-				if (sqrMag > r) {
-					newpos *= (r/sqrMag);
+				if (distToCenter > r) {
+					newpos *= (r/distToCenter);
 					transform.position = activeCamera.ViewportToWorldPoint(center + newpos);
 				} else if (gameManager.GameDifficulty == GameManager.Difficulty.HARD &&
 						   enemy.isTagged == false) {
@@ -159,7 +157,7 @@ public class EnemyRadar : MonoBehaviour {
 					
 					// On HARD, an untagged enemy within 0.095 of the scope center is reported as
 					// seen.
-					if (sqrMag < alertIconThreshold) {
+					if (distToCenter < alertIconThreshold) {
 						enemy.NotifyUnderVisual(TimeManager.Instance.MasterSource.TotalTime);
 					}
 				}

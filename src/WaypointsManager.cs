@@ -38,7 +38,7 @@ public class WaypointsManager : MonoBehaviour
     /// <summary>
     /// Returns every root whose setup number equals iType, possibly none.
     /// </summary>
-    private List<WaypointRoot> ExtractNodes(int iType)
+    private List<WaypointRoot> ExtractRoots(int iType)
     {
         List<WaypointRoot> aOutWaypointsRoots = new List<WaypointRoot>();
         int iWaypointsRootCount = m_aWaypointsRoots.Length;
@@ -91,7 +91,7 @@ public class WaypointsManager : MonoBehaviour
         int iEnemyCounter = 1;
         for (int i = 0; i < iEnemyTypesCount; i++)
         {
-            List<WaypointRoot> aWaypointsRoots = ExtractNodes(aSetupTypes[i]);
+            List<WaypointRoot> aWaypointsRoots = ExtractRoots(aSetupTypes[i]);
 
             iEnemiesPerSetup = aWaypointsRoots.Count;
             for (int j = 0; j < iEnemiesPerSetup; j++)
