@@ -36,7 +36,7 @@ public class AudioManager : MonoBehaviour
 	/// Sources started by PlaySoundWithFade; Update lowers each one's volume by 0.005 per frame
 	/// until it stops.
 	/// </summary>
-	private List<AudioSource> 				m_kDelayedSoundsList; // Sounds being faded out
+	private List<AudioSource> 				m_kFadingSoundsList; // Sounds being faded out
 
 	// 3D sources. Lets us pause'em if needed.
 	private List<AudioSource>				m_aSources3D;
@@ -44,7 +44,7 @@ public class AudioManager : MonoBehaviour
 	// Music fading
 	private bool  m_bFadeMusic;
 	private float m_fFadeStartTime;
-	private float m_fFadeEndTime;
+	private float m_fFadeDuration;
 	private float m_fFadeStartVolume;
 	
 	// Delayed music
@@ -80,7 +80,7 @@ public class AudioManager : MonoBehaviour
 		MusicEnabled = (PlayerPrefs.GetInt("MusicEnabled", 1) > 0);
 
 		m_aAmbients					= new Stack<AudioSource>();
-		m_kDelayedSoundsList 		= new List<AudioSource>();
+		m_kFadingSoundsList 		= new List<AudioSource>();
         m_aSources                  = new AudioSource [AUDIO_SOURCES];
 		m_kSoundsHash				= new Dictionary<string, AudioClip>();
 		for(int i=0; i<AUDIO_SOURCES; ++i)
@@ -149,12 +149,12 @@ public class AudioManager : MonoBehaviour
 	}
 	
 	// Fades out the music
-	public virtual void FadeOutMusic(float fFadeEndTime)
+	public virtual void FadeOutMusic(float fFadeDuration)
 	{
 		if(m_pMusic != null)
 		{
 			m_bFadeMusic = true;
-			m_fFadeEndTime = fFadeEndTime;
+			m_fFadeDuration = fFadeDuration;
 			m_fFadeStartTime = TimeManager.Instance.MasterSource.TotalTime;
 			m_fFadeStartVolume = m_pMusic.volume;
 		}
@@ -250,7 +250,7 @@ public class AudioManager : MonoBehaviour
 	{
 		AudioSource source = PlaySoundInternal(strSoundName, 1.0f, false, false, 0, false);
 		if(source != null)
-			m_kDelayedSoundsList.Add(source);
+			m_kFadingSoundsList.Add(source);
 	}
 	
 	// Plays a sound with a delay (in seconds)
@@ -344,7 +344,7 @@ public class AudioManager : MonoBehaviour
             return null;
 		
 		// A reused source no longer plays the sound that was fading on it.
-		m_kDelayedSoundsList.Remove(source);
+		m_kFadingSoundsList.Remove(source);
         source.volume       = fVolume;
         source.loop         = bLooping;
         source.clip         = GetSoundClip(strSoundName);
@@ -562,7 +562,7 @@ public class AudioManager : MonoBehaviour
 		{
 			// Elapsed time divided by fade length, clamped, gives a factor from 1 down to 0. With
 			// a fade of 2 s, after 0.5 s the volume is 0.75 of its start value.
-			float fFadeFactor = 1.0f - Mathf.Clamp01((TimeManager.Instance.MasterSource.TotalTime - m_fFadeStartTime) / m_fFadeEndTime);
+			float fFadeFactor = 1.0f - Mathf.Clamp01((TimeManager.Instance.MasterSource.TotalTime - m_fFadeStartTime) / m_fFadeDuration);
 			
 			m_pMusic.volume = fFadeFactor * m_fFadeStartVolume;
 			
@@ -599,22 +599,22 @@ public class AudioManager : MonoBehaviour
 			return;
 		}
 
-		if(m_kDelayedSoundsList == null)
+		if(m_kFadingSoundsList == null)
 			return;
 			
-		int iSoundCount = m_kDelayedSoundsList.Count;
+		int iSoundCount = m_kFadingSoundsList.Count;
 		if(iSoundCount > 0)
 		{
 			for(int i=0; i<iSoundCount; ++i)
 			{
-				var source = m_kDelayedSoundsList[i];
+				var source = m_kFadingSoundsList[i];
 				source.volume -= 0.005f;
 				if(source.volume <= 0)
 				{
 					source.Stop();
 					// Removing shifts the next entry into slot i, and the loop then moves past it,
 					// so that entry waits a frame before it fades again.
-					m_kDelayedSoundsList.RemoveAt(i);
+					m_kFadingSoundsList.RemoveAt(i);
 					iSoundCount--;
 					continue;
 				}

@@ -10,7 +10,7 @@ public class Player : MonoBehaviour
 	public static int Bullets;
 
 	private float m_fReloadTimer = -1.0f;
-	private float m_fShootSpeed = -1.0f;
+	private float m_fLastShotTime = -1.0f;
 
 	private Camera m_pPlayerCamera;
 	private Camera m_pScopeCamera;
@@ -244,9 +244,9 @@ public class Player : MonoBehaviour
 		// through at once.
 		if (m_fReloadTimer <= 0.0f)
 		{
-			if ((TimeManager.Instance.MasterSource.TotalTime - m_fShootSpeed) > GameManager.CurrentWeapon.ShootSpeed)
+			if ((TimeManager.Instance.MasterSource.TotalTime - m_fLastShotTime) > GameManager.CurrentWeapon.ShootSpeed)
 			{
-				m_fShootSpeed = -1.0f;
+				m_fLastShotTime = -1.0f;
 
 				// Decrements first, so an empty magazine goes to -1 and is reset to 0. The reload
 				// is skipped unless the camera is in the Aim state.
@@ -259,7 +259,7 @@ public class Player : MonoBehaviour
 				else
 				{
 					Accuracy -= 3;
-					m_fShootSpeed = TimeManager.Instance.MasterSource.TotalTime;
+					m_fLastShotTime = TimeManager.Instance.MasterSource.TotalTime;
 					GameAudioManager.Instance.PlaySound(GameManager.CurrentWeapon.ShotSound);
 					gameManager.gameHUD.UpdateBullets(Bullets);
 					Vector3 shootStartPos = m_pBulletSpawnPoint.transform.position;
@@ -299,7 +299,7 @@ public class Player : MonoBehaviour
 							float angle = Vector3.Angle(shootDir, shootToEnemy.normalized);
 							
 							//this is for static targets
-							if(angle <= 05f) {
+							if(angle <= 5f) {
 								dist = shootToEnemy.magnitude;
 								t = dist / Bullet.BULLET_SPEED;
 								exclude = false;
@@ -357,7 +357,7 @@ public class Player : MonoBehaviour
 			Enemy enemyHeadShoot = null;
 			RaycastHit predictHeadHit = new RaycastHit();
 
-			int r = 0;
+			int headShotCount = 0;
 			foreach(ShootOnEnemyPrediction shootOnEnemyPrediction in shootOnEnemyPredictionList) {
 				//get the predicted bullet pos
 				Vector3 bulletPredictedPos = shootOnEnemyPrediction.bulletPredictedPos;
@@ -375,16 +375,16 @@ public class Player : MonoBehaviour
 				GameObject go = null;
 				float dist = 1000f;
 				foreach(RaycastHit hit in hits) {
-					GameObject goo = hit.collider.transform.gameObject;
+					GameObject hitGo = hit.collider.transform.gameObject;
 					if(hit.distance < dist) {
 						// Human parts always count. Other objects count only if the bullet cannot
 						// pass through them.
 						if(	
-							gameManager.IsHumanObj(goo) ||
-							!gameManager.IsPenetratingObj(goo)
+							gameManager.IsHumanObj(hitGo) ||
+							!gameManager.IsPenetratingObj(hitGo)
 						) {
 							dist = hit.distance;
-							go = goo;
+							go = hitGo;
 							origHit = hit;
 						}
 					}
@@ -392,7 +392,7 @@ public class Player : MonoBehaviour
 
 				// Only the first headshot in the list is recorded. ResetPrediciton still runs for
 				// every entry.
-				if(go != null && r == 0)
+				if(go != null && headShotCount == 0)
 				{
 					if(go.CompareTag("HUMAN"))
 					{
@@ -410,7 +410,7 @@ public class Player : MonoBehaviour
 
 								enemyHeadShoot = enemy;
 								predictHeadHit = origHit;
-								r++;
+								headShotCount++;
 							}
 						}
 					}
