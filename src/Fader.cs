@@ -87,14 +87,13 @@ public class Fader : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 		
-		GameManager gm = GameManager.Instance;
-		gm.fader = this;
+		GameManager.Instance.fader = this;
 		// The overlay sprite is scaled to a quarter of the screen size in pixels, which depends on
 		// the sprite's size and the camera.
-		float HalfScreenWidth = Screen.width / 4f;
-		float HalfScreenHeight = Screen.height/ 4f;
+		float quarterScreenWidth = Screen.width / 4f;
+		float quarterScreenHeight = Screen.height/ 4f;
 		
-		fadeGo.transform.localScale = new Vector3(HalfScreenWidth,HalfScreenHeight,1f);
+		fadeGo.transform.localScale = new Vector3(quarterScreenWidth,quarterScreenHeight,1f);
 		ResetFade();
 	}
 	
@@ -115,9 +114,9 @@ public class Fader : MonoBehaviour {
 			if ( fadeEndTime > fadeStartTime )
 			{
 				float currentTime = Time.realtimeSinceStartup;
-				float p = Mathf.Clamp01( (currentTime - fadeStartTime) / (fadeEndTime - fadeStartTime) );
-				float i = 1.0f - p;
-				fadeValue = fadeStartValue * i + fadeEndValue * p;
+				float delta = Mathf.Clamp01( (currentTime - fadeStartTime) / (fadeEndTime - fadeStartTime) );
+				float deltaInv = 1.0f - delta;
+				fadeValue = fadeStartValue * deltaInv + fadeEndValue * delta;
 				if ( currentTime > fadeEndTime )
 				{
 					fadeValue = fadeEndValue;

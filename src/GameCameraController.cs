@@ -194,7 +194,7 @@ public class GameCameraController : FiniteStateMachine
 		depthOfField.enabled = true;
 		depthOfField.focalPoint = bullet.transform;
 		bulletDir = bullet.CurrentVel.normalized ;
-		headShoot = (bullet.EnemyHeadShoot)? true : false;
+		headShoot = bullet.EnemyHeadShoot != null;
 		PredictHeadHit = bullet.PredictHeadHit;
 		hitTime = bullet.PredictHitTime;
 		hitSomething = false;
@@ -432,7 +432,6 @@ public class GameCameraController : FiniteStateMachine
 		Debug.Log("GameCamera OnLevelStarted");
 		gameManager = GameManager.Instance;
 		OnStart();
-		GameObject go = GameObject.FindGameObjectWithTag("Player");
 	}
 			
 	public void FollowBullet(Bullet _bullet)

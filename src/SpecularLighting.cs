@@ -3,10 +3,6 @@ using UnityEngine;
 
 
 
-/// <summary>
-/// Fetched again here in case the field is unset when Update runs without Start, as can happen in
-/// edit mode.
-/// </summary>
 [ExecuteInEditMode]
 [RequireComponent(typeof(WaterBase))]
 public class SpecularLighting : MonoBehaviour    
@@ -22,6 +18,8 @@ public class SpecularLighting : MonoBehaviour
     }
     public void  Update()
     {
+        // Fetched again here in case the field is unset when Update runs without Start, as can
+        // happen in edit mode.
         if (!waterBase)
         {
             waterBase = (WaterBase)gameObject.GetComponent(typeof(WaterBase));
