@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Text;
-using VALSARIA;
 using System;
 using System.Collections.Generic;
 
@@ -37,8 +36,8 @@ namespace VALSARIA
         public float PollTime = 120.0f;
 
         public bool EnablePolling;
-        private float _pollTimer;
-        private float _pollTime;
+        private float _pollInterval;
+        private float _pollCountdown;
         private Texture2D _adTexture;
 
         public Material AdMaterial;
@@ -53,10 +52,9 @@ namespace VALSARIA
 
         void Start()
         {
-            // _pollTimer holds the repeat interval and _pollTime the countdown; the first fetch
-            // waits FirstPoll seconds, later ones PollTime.
-            _pollTimer = PollTime;
-            _pollTime = FirstPoll;
+            // The first fetch waits FirstPoll seconds, later ones PollTime.
+            _pollInterval = PollTime;
+            _pollCountdown = FirstPoll;
 
             // Falls back to this object's renderer, then the nearest ancestor with a renderer; if
             // none is found AdMaterial stays null and LoadImage never downloads.
@@ -95,10 +93,10 @@ namespace VALSARIA
             {
                 // A new fetch is started every interval even if the previous one is still running;
                 // overlapping coroutines write the same progress and error fields.
-                _pollTime -= Time.deltaTime;
-                if (_pollTime <= 0)
+                _pollCountdown -= Time.deltaTime;
+                if (_pollCountdown <= 0)
                 {
-                    _pollTime = _pollTimer;
+                    _pollCountdown = _pollInterval;
                     StartCoroutine(GetAdImage());
                 }
             }
@@ -185,7 +183,7 @@ namespace VALSARIA
                     newTex.mipMapBias = mipMapBias;
 
                     newTex.LoadImage(www.bytes);
-                    newTex.Apply((EnableMipMaps));
+                    newTex.Apply(EnableMipMaps);
 
                     // user tracker fired
                     if (!string.IsNullOrEmpty(userTrackerUrl))
