@@ -305,8 +305,7 @@ public class ChoosePage : MonoBehaviour
 		// Difficulty buttons encode their index after an underscore, as in "Button_1"; a name
 		// without one throws here.
 		string[] partes = pButton.name.Split(new char[]{'_'});
-		int index = int.Parse(partes[1]);
-		m_iSelectedDifficulty = index;
+		m_iSelectedDifficulty = int.Parse(partes[1]);
 		UpdateDifficultyButtons();
 	}
 
@@ -333,7 +332,7 @@ public class ChoosePage : MonoBehaviour
 		GameAudioManager.Instance.PlaySound("click");
 		// The early return already keeps the index at or above 0, so the clamp only guards the
 		// range.
-		m_iSelectedWeapon = Mathf.Clamp(m_iSelectedWeapon-=1, 0, Weapons.Length-1);
+		m_iSelectedWeapon = Mathf.Clamp(m_iSelectedWeapon-1, 0, Weapons.Length-1);
 		WeaponText.text = GameManager.Instance.localizationsManager.GetString("{weapon" + (m_iSelectedWeapon+1) + "}");
 		// A chained press builds on the pending target, not the mid-slide position, so fast clicks
 		// still step a full 1.5 each.
@@ -361,7 +360,7 @@ public class ChoosePage : MonoBehaviour
 	{
 		if(m_iSelectedWeapon==Weapons.Length-1) return;
 		GameAudioManager.Instance.PlaySound("click");
-		m_iSelectedWeapon = Mathf.Clamp(m_iSelectedWeapon+=1,0,Weapons.Length-1);
+		m_iSelectedWeapon = Mathf.Clamp(m_iSelectedWeapon+1,0,Weapons.Length-1);
 		WeaponText.text = GameManager.Instance.localizationsManager.GetString("{weapon" + (m_iSelectedWeapon+1) + "}");
 		float prevPos = m_kWeaponSelectionNextPos.x != 0 ? m_kWeaponSelectionNextPos.x : WeaponSelection.transform.localPosition.x;
 		m_kWeaponSelectionNextPos = new Vector3(prevPos - 1.5f, m_kWeaponSelectionNextPos.y, -0.7508757f);
@@ -468,9 +467,9 @@ public class ChoosePage : MonoBehaviour
 			return;
 		PlayerData.UnlockedNewDifficultyShown = true;
 		if(PlayerData.UnlockedMedium)
-			m_iSelectedDifficulty = 1;
+			m_iSelectedDifficulty = (int)GameManager.Difficulty.MEDIUM;
 		if(PlayerData.UnlockedHard)
-			m_iSelectedDifficulty = 2;
+			m_iSelectedDifficulty = (int)GameManager.Difficulty.HARD;
 
 	}
 

@@ -44,9 +44,8 @@ public class FinalReward : MonoBehaviour {
 	private void OnContinueClick(UIButton pButton)
 	{
 		GameAudioManager.Instance.PlaySound("click");
-		GameManager gm = GameManager.Instance;
 		
-		gm.ReturnToStartPage();
+		GameManager.Instance.ReturnToStartPage();
 	}
 	private void OnNorronorButtonClick( UIButton kButton )
 	{

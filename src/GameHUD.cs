@@ -171,7 +171,7 @@ public class GameHUD : MonoBehaviour {
         if (!gameObject.activeSelf)
             return;
 
-        StageTimeLeftText.text = DALTETEC.Core.StringUtils.MillisecondsToTime((float)iSeconds, false);
+        StageTimeLeftText.text = DALTETEC.Core.StringUtils.MillisecondsToTime(iSeconds, false);
         
         // The threshold is inclusive: 10 turns the timer red, 11 keeps the default color.
         bool isLowTime = iSeconds <= 10; //bei bei 10 sekunden rot ansagen

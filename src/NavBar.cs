@@ -12,7 +12,6 @@ public class NavBar : MonoBehaviour {
 	
 	// Use this for initialization
 	void Start () {
-        GameManager m = GameManager.Instance;
 		
         // The sound buttons are optional. When SoundOffButton is set, SoundOnButton must also be
         // set. Exactly one of them is shown, matching AudioEnabled.
@@ -131,7 +130,6 @@ public class NavBar : MonoBehaviour {
 	}
 
     void OnMenuRewardClick(UIButton pButton) {
-		GameManager m = GameManager.Instance;
-        m.ReturnToStartPage();
+        GameManager.Instance.ReturnToStartPage();
     }
 }

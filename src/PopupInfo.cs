@@ -14,7 +14,6 @@ public class PopupInfo : MonoBehaviour {
 	// Use this for initialization
 	void OnShow (UIPopup popup) {
 				
-		GameManager m = GameManager.Instance;
 		title.text = LocalizationsManager.Instance.GetString(tipsTitle);
 		descr.text = LocalizationsManager.Instance.GetString(tipsText);
 	}

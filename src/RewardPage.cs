@@ -175,7 +175,6 @@ public class RewardPage : MonoBehaviour {
 		actualScore+=stealthScore;
 		
 		gm.Localization.TranslateText(AccuracyLabel, "{reward_accuracy}");
-		// Shown without an int cast, so a fractional accuracy appears as it is.
 		AccuracyPercentText.text = Player.Accuracy + "%";
 		AccuracyScoreText.text = "+"+accuracyScore.ToString();
 		actualScore+=accuracyScore;
@@ -236,7 +235,6 @@ public class RewardPage : MonoBehaviour {
 				{
 					PlayerData.stagesUnlocked[GameManager.CurrentStage.StageIndex + 1] = 1;
 					GameManager.Instance.uiManager.PushPopup("PopupUnlock", true);
-					PopupUnlock kPopUnlocked = GameManager.Instance.uiManager.FrontPopup.GetComponent<PopupUnlock>();
 					
 					popupText += LocalizationsManager.Instance.GetString("{unlocked_stage2}");
 					popupText += "\n";
@@ -250,7 +248,6 @@ public class RewardPage : MonoBehaviour {
 				{
 					PlayerData.stagesUnlocked[GameManager.CurrentStage.StageIndex + 1] = 1;
 					GameManager.Instance.uiManager.PushPopup("PopupUnlock", true);
-					PopupUnlock kPopUnlocked = GameManager.Instance.uiManager.FrontPopup.GetComponent<PopupUnlock>();
 					
 					popupText += LocalizationsManager.Instance.GetString("{unlocked_stage3}");
 					popupText += "\n";
@@ -264,7 +261,6 @@ public class RewardPage : MonoBehaviour {
 				{
 					PlayerData.stagesUnlocked[GameManager.CurrentStage.StageIndex + 1] = 1;
 					GameManager.Instance.uiManager.PushPopup("PopupUnlock", true);
-					PopupUnlock kPopUnlocked = GameManager.Instance.uiManager.FrontPopup.GetComponent<PopupUnlock>();
 					
 					popupText += LocalizationsManager.Instance.GetString("{unlocked_stage4}");
 					popupText += "\n";
@@ -326,7 +322,6 @@ public class RewardPage : MonoBehaviour {
 			if(weaponUnlocked && ( !GameManager.Instance.uiManager.IsPopupInStack("PopupUnlock") ))
 			{
 				GameManager.Instance.uiManager.PushPopup("PopupUnlock", true); 
-				PopupUnlock kPopUnlocked = GameManager.Instance.uiManager.FrontPopup.GetComponent<PopupUnlock>();
 			}
 			
 			if(weaponUnlocked)
@@ -404,7 +399,6 @@ public class RewardPage : MonoBehaviour {
 		// and an empty name.
 		uint stageId = 0;
 		string stageName = string.Empty;
-		GameManager gm = GameManager.Instance;
 
 		switch(GameManager.CurrentStage.StageIndex)
 		{
