@@ -622,9 +622,9 @@ public class Enemy : FiniteStateMachine
 				//skip penetrating objects
 				if(gameManager.IsPenetratingObj(rayHit.collider.gameObject)) continue;
 				
-				// Only the nearest non-penetrating hit decides the result. HUMAN hits set bOccluded only
-				// while no other hit is known and do not shorten hitDistance, so bodies behind them
-				// still decide, in whatever order the hits come.
+				// Only the nearest non-penetrating hit decides the result. HUMAN hits set bOccluded
+				// only while no other hit is known and do not shorten hitDistance, so bodies behind
+				// them still decide, in whatever order the hits come.
 				if(rayHit.distance < hitDistance || hitDistance < 0)
 				{
 					if(hitDistance < 0) bOccluded = true;

@@ -12,7 +12,6 @@ public class NavBar : MonoBehaviour {
 	
 	// Use this for initialization
 	void Start () {
-		
         // The sound buttons are optional. When SoundOffButton is set, SoundOnButton must also be
         // set. Exactly one of them is shown, matching AudioEnabled.
         if (SoundOffButton != null) {

@@ -47,7 +47,7 @@ class ShootUtils
         {
             //line and plane are not parallel
             float d = dist / dot;
-            Vector3 p = (lineVec * d);
+            Vector3 p = lineVec * d;
             intersection = linePoint + p;
             return true;
         }
